@@ -1,0 +1,44 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using System.Web.SessionState;
+
+using Welririx.Core;
+using Welririx.CDR;
+using Welririx.CDR.Building;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+
+
+namespace Welririx.CDR.Building
+{
+	public class BldgFeeConfirmDetail : Welririx.UI.Web.Controls.Page
+	{
+		protected NavigationBar nbFeePaymentConfirm;
+		protected GroupBox gbPayment;
+		protected EditBox ebPaymentMethod;
+		protected EditBox ebPaymentRecdDate;
+		protected UserControlContainer uccFeePaymentSwap;
+	
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+			
+		}
+
+		override protected void OnInit(System.EventArgs e)
+		{
+	
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		private void InitializeComponent()
+		{	
+			base.HeaderTitle = "Payment Confirm";
+			this.Load += new System.EventHandler(this.Page_Load);
+
+		}
+	}
+}
