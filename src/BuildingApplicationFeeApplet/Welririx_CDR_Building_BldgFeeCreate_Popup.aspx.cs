@@ -1,6 +1,5 @@
 namespace Welririx.CDR.Building {
     using System;
-    using Welririx.Utility;
     using Welririx.Core;
     using Welririx.UI.Web;
     using Welririx.UI.Web.Controls;

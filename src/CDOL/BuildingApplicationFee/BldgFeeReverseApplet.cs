@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Welririx.Configuration;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;

@@ -1,6 +1,5 @@
 using System;
 using Welririx.Core;
-using Welririx.Core.Util;
 using Welririx.Core.Business;
 using Welririx.Security;
 using Welririx.UI.Web;

@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using Welririx.Core;
 using Welririx.Core.Business;
-using Welririx.Core.Collections;
 using Welririx.Core.AccessControl;
-using Welririx.Core.Search;
 
 using Welririx.Resources;
 

@@ -13,7 +13,7 @@ using Welririx.Resources;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
-using CDRCommonApplet;
+using Welririx.CDRCommonApplet;
 
 namespace Welririx.CDR.Building
 {
@@ -2663,6 +2663,14 @@ namespace Welririx.CDR.Building
 				}
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// Result codes of this applet
+		/// </summary>
+		public struct ResultCodesApplet
+		{
+			public const long NoPaymentEntered = 1L;
 		}
 	}
 }

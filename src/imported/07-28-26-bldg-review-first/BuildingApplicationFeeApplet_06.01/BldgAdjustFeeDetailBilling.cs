@@ -1,12 +1,9 @@
 using System;
 using Welririx.Core;
 using Welririx.Core.Data.Paging;
-using Welririx.UI.Sharepoint;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
-using Welririx.UI.Web.State;
-using Welririx.UI.Web.Forms;
 
 namespace Welririx.CDR.Building
 {

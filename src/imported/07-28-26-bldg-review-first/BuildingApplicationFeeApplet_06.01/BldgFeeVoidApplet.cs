@@ -2,13 +2,9 @@ using System;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data.Paging;
-using Welririx.Core.Security;
-using Welririx.Core.Interface;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.Data;
 using Welririx.UI.Web.Events;
-using Welririx.UI.Web.Sharepoint;
 
 namespace Welririx.CDR.Building
 {

@@ -12,7 +12,6 @@ using Welririx.UI.Web.Controls;
 using Welririx.Billing;
 using Welririx.CDR;
 
-using Welririx.Data.Database;
 using System.Data.SqlTypes;
 
 namespace Welririx.CDR.Building

@@ -391,6 +391,33 @@ namespace Welririx.CDR.Building
 
 		#region Private Methods
 		/// <summary>
+		/// Shows the number and date of the billing refund transactions on the receipt
+		/// </summary>
+		/// <param name="sRefundKeys">The billing refund transaction numbers, separated by commas</param>
+		private void ShowRefundDetails(string sRefundKeys)
+		{
+			string sTransNo = "";
+			string sTransDateTime = "";
+
+			foreach (string sRefundKey in sRefundKeys.Split(','))
+			{
+				Welririx.Billing.IDepositTransaction cDepositTransaction = ServerApplication.NewComponent("Welririx.Billing.DepositTransaction", null, this.CurrentUser) as Welririx.Billing.IDepositTransaction;
+				if (cDepositTransaction != null && sRefundKey.Length > 0)
+				{
+					cDepositTransaction.DepositTransactionNumber = Convert.ToInt64(sRefundKey);
+					if (cDepositTransaction.Load().IsSuccess)
+					{
+						sTransNo += (sTransNo.Length > 0 ? ", " : "") + cDepositTransaction.DepositTransactionNumber.ToString();
+						sTransDateTime += (sTransDateTime.Length > 0 ? ", " : "") + cDepositTransaction.TransactionDateTime.ToString();
+					}
+				}
+			}
+
+			SetControlValue("lbTransNo", sTransNo);
+			SetControlValue("lbTransDateTime", sTransDateTime);
+		}
+
+		/// <summary>
 		/// Adds a navigation page to the navigation stack
 		/// </summary>
 		/// <param name="sCurrentPageUrl"></param>
