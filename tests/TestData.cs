@@ -50,6 +50,12 @@ namespace Welririx.CDR.Building.Tests
 			return Store.Str(Store.Row(table, keyColumn, key), column);
 		}
 
+		/// <summary>Whether the last page shown lists a grid row of this key.</summary>
+		public static bool Listed(AppletHost host, object key)
+		{
+			return host.Log.Skip(host.Log.FindLastIndex(l => l.StartsWith("=="))).Any(l => l.TrimStart(' ', '*').StartsWith(key + " |"));
+		}
+
 		public static DataRow[] Rows(string table, string column, string value)
 		{
 			return Store.Rows(table, r => Store.Str(r, column) == value).ToArray();

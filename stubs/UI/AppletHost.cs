@@ -201,9 +201,13 @@ namespace Welririx.UI.Web
 			applet.Context.ControlValues = new Hashtable();
 			foreach (Control control in applet.Views.SelectMany(v => v.Controls).Where(c => c.ID != null && c is IBoundControl))
 				applet.Context.ControlValues[control.ID] = ValueOf(control);
+			Dictionary<Control, string> before = applet.Views.Where(v => v.Loaded).SelectMany(v => v.Controls).ToDictionary(c => c, c => string.Join("\n", Describe(c)));
 			Result result = applet.RunRetrieve();
 			Bind(applet, true);
-			return Finish(applet, result + Invoke(handler));
+			result = Finish(applet, result + Invoke(handler));
+			foreach (Control control in applet.Views.Where(v => v.Loaded).SelectMany(v => v.Controls).Where(c => before.ContainsKey(c) && before[c] != string.Join("\n", Describe(c))))
+				Describe(control).ForEach(Print);
+			return result;
 		}
 
 		/// <summary>Saves the state, shows the components in the bound controls and loads the pages the applet opened.</summary>
@@ -505,23 +509,30 @@ namespace Welririx.UI.Web
 		private void Show(View view)
 		{
 			Print("== " + view.Name + (string.IsNullOrEmpty(view.Title) ? "" : ": " + view.Title) + (view.Modal ? " (modal)" : ""));
-			foreach (Control control in view.Controls.Where(c => c.Visible && c.ID != null && !(c is Controls.Button)))
+			view.Controls.ForEach(c => Describe(c).ForEach(Print));
+		}
+
+		/// <summary>The lines that show a control as the clerk sees it (none for a hidden one).</summary>
+		private static List<string> Describe(Control control)
+		{
+			List<string> lines = new List<string>();
+			if (!control.Visible || control.ID == null || control is Controls.Button)
+				return lines;
+			string state = control is System.Web.UI.WebControls.WebControl && !((System.Web.UI.WebControls.WebControl)control).Enabled ? " (disabled)" : "";
+			if (control is Grid)
 			{
-				string state = control is System.Web.UI.WebControls.WebControl && !((System.Web.UI.WebControls.WebControl)control).Enabled ? " (disabled)" : "";
-				if (control is Grid)
-				{
-					GridState grid = ((Grid)control).State;
-					Print("  " + control.ID + state + ": " + string.Join(" | ", grid.Columns.Select(c => c.ID)));
-					foreach (GridState.GridRow row in grid.Rows)
-						Print("    " + (row.Selected ? "* " : "  ") + string.Join(" | ", row.Cells.Select(c => Converter.CastToString(c.Value))));
-				}
-				else if (control is NavigationBar)
-					Print("  " + control.ID + ": " + string.Join(" ", ((NavigationBar)control).Items.Where(b => b.Visible).Select(b => "[" + b.ID + (b.Enabled ? "" : " disabled") + "]")));
-				else if (control is IBoundControl || control is TextButton)
-					Print("  " + control.ID + state + ": " + (control is TextButton ? ((TextButton)control).Text : Converter.CastToString(ValueOf(control))));
-				foreach (Label label in control.Controls.OfType<Label>())
-					Print("    " + label.Text);
+				GridState grid = ((Grid)control).State;
+				lines.Add("  " + control.ID + state + ": " + string.Join(" | ", grid.Columns.Where(c => !c.HideAlways).Select(c => c.ID)));
+				foreach (GridState.GridRow row in grid.Rows)
+					lines.Add("    " + (row.Selected ? "* " : "  ") + string.Join(" | ", row.Cells.Where(c => !c.Column.HideAlways).Select(c => Converter.CastToString(c.Value))));
 			}
+			else if (control is NavigationBar)
+				lines.Add("  " + control.ID + ": " + string.Join(" ", ((NavigationBar)control).Items.Where(b => b.Visible).Select(b => "[" + b.ID + (b.Enabled ? "" : " disabled") + "]")));
+			else if (control is IBoundControl || control is TextButton)
+				lines.Add("  " + control.ID + state + ": " + (control is TextButton ? ((TextButton)control).Text : Converter.CastToString(ValueOf(control))));
+			foreach (Label label in control.Controls.OfType<Label>())
+				lines.Add("    " + label.Text);
+			return lines;
 		}
 		#endregion
 
