@@ -529,7 +529,7 @@ namespace Welririx.UI.Web
 			else if (control is NavigationBar)
 				lines.Add("  " + control.ID + ": " + string.Join(" ", ((NavigationBar)control).Items.Where(b => b.Visible).Select(b => "[" + b.ID + (b.Enabled ? "" : " disabled") + "]")));
 			else if (control is IBoundControl || control is TextButton)
-				lines.Add("  " + control.ID + state + ": " + (control is TextButton ? ((TextButton)control).Text : Converter.CastToString(ValueOf(control))));
+				lines.Add("  " + control.ID + state + ": " + (control is TextButton ? ((TextButton)control).Text : Converter.CastToString(ValueOf(control))).Trim().Replace("\n", " / "));
 			foreach (Label label in control.Controls.OfType<Label>())
 				lines.Add("    " + label.Text);
 			return lines;

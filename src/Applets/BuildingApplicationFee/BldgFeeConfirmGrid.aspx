@@ -1,0 +1,16 @@
+<%@ Page Inherits="Welririx.UI.Web.Controls.Page" Title="Confirm Fee Payment" %>
+<wx:GroupBox id="GroupBox1" runat="server">
+	<wx:EditBox id="ebApNumber" runat="server" Bind="BuildingApplication.ApplicationNumber"/>
+	<wx:EditBox id="ebApplicationType" runat="server" Bind="BuildingApplication.ApplicationType.ApplicationType"/>
+</wx:GroupBox>
+<wx:Grid id="gFeeConfirmGrid" runat="server">
+	<wx:GridColumn id="gcPaymentKey" Bind="FeePayment.PaymentKey"/>
+	<wx:GridColumn id="gcPaymentMethod" Bind="FeePayment.PaymentMethod"/>
+	<wx:GridColumn id="gcPaymentDate" Bind="FeePayment.PaymentDateTime"/>
+	<wx:GridColumn id="gcPaymentAmt" Bind="FeePayment.PaymentAmount"/>
+	<wx:GridColumn id="gcAmtConfirmed" Bind="FeePayment.AmountConfirmed"/>
+</wx:Grid>
+<wx:NavigationBar id="nbBldgFeeConfirm" runat="server">
+	<wx:Button id="btnNext" runat="server" Text="Next" Predefined="Next" Event="OnFeeConfirmGridNext"/>
+	<wx:Button id="btnClose" runat="server" Text="Close" Event="OnFeeConfirmClose"/>
+</wx:NavigationBar>
