@@ -297,9 +297,17 @@ namespace Welririx.UI.Web
 			if (Markup(name) == null)
 				return Fail("no view " + name + ": the page does not open");
 			if (replace && applet.Views.Count > 0)
-				applet.Views.RemoveAt(applet.Views.Count - 1);
+			{
+				View old = applet.Views[applet.Views.Count - 1];
+				applet.Views.Remove(old);
+				applet.PastViews.RemoveAll(v => v.Name == old.Name);
+				applet.PastViews.Add(old);
+			}
 			else if (!modal)
+			{
 				applet.Views.Clear();
+				applet.PastViews.Clear();
+			}
 			applet.Views.Add(view);
 			view.CodeBehind = LoadMarkup(applet, view, name);
 			Page page = view.CodeBehind as Page;
@@ -329,6 +337,7 @@ namespace Welririx.UI.Web
 			applet.RunCleanUp();
 			m_Applets.Remove(applet);
 			applet.Views.Clear();
+			applet.PastViews.Clear();
 			Print("[closed " + applet.GetType().Name + "]");
 			return applet.Callback == null || Current == null ? Result.Success : Event(Current, () => applet.Callback(values));
 		}
@@ -373,7 +382,7 @@ namespace Welririx.UI.Web
 
 		internal Control Find(ChildVisualApplet applet, string id, bool exact)
 		{
-			return applet == null || id == null ? null : applet.Views.AsEnumerable().Reverse().SelectMany(v => v.Controls)
+			return applet == null || id == null ? null : applet.Views.AsEnumerable().Reverse().Concat(applet.PastViews.AsEnumerable().Reverse()).SelectMany(v => v.Controls)
 				.FirstOrDefault(c => c.ID != null && (exact ? c.ID == id : c.ID.Contains(id)));
 		}
 

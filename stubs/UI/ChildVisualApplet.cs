@@ -31,6 +31,8 @@ namespace Welririx.UI.Web
 		internal AppletHost Host;
 		internal EventDelegate Callback;
 		internal readonly List<View> Views = new List<View>();
+		/// <summary>Pages this window showed before: their controls keep their values for the applet.</summary>
+		internal readonly List<View> PastViews = new List<View>();
 
 		protected ChildVisualApplet()
 		{
