@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Linq;
 using Welririx.Core;
@@ -8,7 +9,7 @@ using Xunit;
 
 namespace Welririx.CDR.Building.Tests
 {
-	/// <summary>Small data a test builds: Row("Fee", "ApplicationFeeKey=5001; Status=Unpaid").</summary>
+	/// <summary>Small data a test builds: Row("Fee", "ApplicationFeeKey=5001; Status=Unpaid"), pairs parted by "; ".</summary>
 	internal class TestData
 	{
 		private readonly DataSet m_Data = new DataSet("Data");
@@ -28,7 +29,7 @@ namespace Welririx.CDR.Building.Tests
 		{
 			DataTable rows = m_Data.Tables.Contains(table) ? m_Data.Tables[table] : m_Data.Tables.Add(table);
 			DataRow row = rows.Rows.Add();
-			foreach (string pair in values.Split(';').Select(p => p.Trim()).Where(p => p.Length > 0))
+			foreach (string pair in values.Split(new[] { "; " }, StringSplitOptions.None).Select(p => p.Trim()).Where(p => p.Length > 0))
 				Store.Set(row, pair.Substring(0, pair.IndexOf('=')), pair.Substring(pair.IndexOf('=') + 1));
 			return this;
 		}

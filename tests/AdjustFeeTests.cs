@@ -1,0 +1,51 @@
+using Xunit;
+
+namespace Welririx.CDR.Building.Tests
+{
+	public class AdjustFeeTests
+	{
+		private static TestData TwoFees()
+		{
+			return TestData.Application()
+				.Row("User", "UserName=ann; Rights=CDR>Building>Application Types>Building Permit>Fee>BP03 - Inspection Fee;CDR>Building>Status Codes")
+				.Row("FeeType", "FeeTypeKey=103; FeeCode=BP03; FeeDescription=Inspection Fee; IsWaivable=true")
+				.Row("FeeType", "FeeTypeKey=104; FeeCode=TS01; FeeDescription=Technology Surcharge")
+				.Fee(5003, 103, 170.00M, 0M, "Quantity=2; Value=85.00").Fee(5004, 104, 45.00M, 0M, "Quantity=6; Value=7.50");
+		}
+
+		[Fact]
+		public void AnAdjustedQuantityChangesTheAmountAndIsRecorded()
+		{
+			var host = TwoFees().Host("ann");
+			host.Open("BldgAdjustFeeApplet", 1001);
+			host.Select("gAdjustFeeGrid", "5003");
+			host.Click("OnAdjustFeeGridNext");
+
+			host.Set("cbAjustFee", "true");
+			host.Click("EnableEditableFields");
+			host.Set("ebQtyDecVal", "3");
+			host.Click("OnQtyChange");
+			Assert.Contains("  ebFeeAmount: 255.00", host.Log);
+			host.Set("ebAdjustmentReason", "Third inspection booked");
+			host.Click("OnSave");
+
+			Assert.Equal("255.00", TestData.Value("Fee", "ApplicationFeeKey", 5003, "TotalCharged"));
+			Assert.Equal("3", TestData.Value("Fee", "ApplicationFeeKey", 5003, "Quantity"));
+			var adjustment = Assert.Single(TestData.Rows("FeeTransaction", "TransactionType", "Adjustment"));
+			Assert.Equal("170.00", adjustment["OldAmount"]);
+			Assert.Equal("255.00", adjustment["NewAmount"]);
+			Assert.Equal("Third inspection booked", adjustment["AdjustmentReason"]);
+		}
+
+		[Fact]
+		public void AFeeOutsideTheUsersRightsIsNotListed()
+		{
+			var host = TwoFees().Host("ann");
+
+			host.Open("BldgAdjustFeeApplet", 1001);
+
+			Assert.True(TestData.Listed(host, 5003));
+			Assert.False(TestData.Listed(host, 5004));
+		}
+	}
+}
