@@ -125,9 +125,10 @@ namespace Welririx.UI.Web.Controls
 		public string Event { get; set; }
 		public string SelectedValue { get; set; }
 
+		/// <summary>The selected item's value; the first item is selected until another is.</summary>
 		public object Value
 		{
-			get { return SelectedValue; }
+			get { return SelectedValue ?? Items.Select(i => i.Value).FirstOrDefault(); }
 			set { SelectedValue = Converter.CastToString(value); }
 		}
 	}

@@ -75,9 +75,9 @@ namespace Welririx.CDR.Building
 		{
 			DataTablePager table = new DataTablePager();
 			table.Columns.Add("APBLDGFEETYPEKEY", typeof(int));
-			table.Columns.Add("FEEGROUP", typeof(string));
-			table.Columns.Add("FEECODE", typeof(string));
-			table.Columns.Add("FEEDESCRIPTION", typeof(string));
+			table.Columns.Add("FeeType.FeeLibraryType.FeeGroup", typeof(string));
+			table.Columns.Add("FeeType.FeeLibraryType.FeeCode", typeof(string));
+			table.Columns.Add("FeeType.FeeLibraryType.FeeDescription", typeof(string));
 			Func<DataRow, string, string, bool> matches = (r, column, value) => string.IsNullOrEmpty(value) || Store.Str(r, column).Equals(value, StringComparison.OrdinalIgnoreCase);
 			foreach (DataRow r in Store.Rows("FeeType", r => matches(r, "FeeCode", FeeCode) && matches(r, "FeeGroup", FeeGroup.Code)
 				&& (ApplicationType.ApplicationTypeKey <= 0 || Store.Int(r, "ApplicationTypeKey") == ApplicationType.ApplicationTypeKey)

@@ -343,7 +343,7 @@ namespace Welririx.CDR.Building
 					newFee.CopyFrom(fee, true);
     
 					// Add the fee to application and apply fee lookup by fee group and fee code
-					result = bldgApp.AddFee(newFee, feeCode);
+					result = bldgApp.AddFee(newFee, feeGroup);
 					if (result.HasFailed)
 					{   // Error Handling Logic
 						// check if the fee and fee group combination does not exist
