@@ -260,7 +260,7 @@ namespace Welririx.Core
 		{
 			if (!row.Table.Columns.Contains(column))
 				row.Table.Columns.Add(column);
-			row[column] = value is DateTime ? ((DateTime)value).ToString("s") : value is bool ? value.ToString().ToLowerInvariant() : Converter.CastToString(value);
+			row[column] = value is DateTime ? (((DateTime)value).Year <= 1 ? "" : ((DateTime)value).ToString("s")) : value is bool ? value.ToString().ToLowerInvariant() : Converter.CastToString(value);
 		}
 	}
 }

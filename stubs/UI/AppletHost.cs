@@ -201,11 +201,12 @@ namespace Welririx.UI.Web
 			applet.Context.ControlValues = new Hashtable();
 			foreach (Control control in applet.Views.SelectMany(v => v.Controls).Where(c => c.ID != null && c is IBoundControl))
 				applet.Context.ControlValues[control.ID] = ValueOf(control);
-			Dictionary<Control, string> before = applet.Views.Where(v => v.Loaded).SelectMany(v => v.Controls).ToDictionary(c => c, c => string.Join("\n", Describe(c)));
+			List<View> shown = applet.Views.Where(v => v.Loaded).ToList();
+			Dictionary<Control, string> before = shown.SelectMany(v => v.Controls).ToDictionary(c => c, c => string.Join("\n", Describe(c)));
 			Result result = applet.RunRetrieve();
 			Bind(applet, true);
 			result = Finish(applet, result + Invoke(handler));
-			foreach (Control control in applet.Views.Where(v => v.Loaded).SelectMany(v => v.Controls).Where(c => before.ContainsKey(c) && before[c] != string.Join("\n", Describe(c))))
+			foreach (Control control in shown.Where(applet.Views.Contains).SelectMany(v => v.Controls).Where(c => !before.ContainsKey(c) || before[c] != string.Join("\n", Describe(c))))
 				Describe(control).ForEach(Print);
 			return result;
 		}
@@ -229,7 +230,7 @@ namespace Welririx.UI.Web
 				Result loaded = applet.RunRetrieve() + Invoke(applet.RunInitialLoad);
 				if (loaded.HasFailed)
 					Print("result: " + loaded.Message);
-				FillBoundGrids(applet, shown);
+				FillBoundGrids(applet, shown.Controls);
 			}
 			return result;
 		}
@@ -327,6 +328,7 @@ namespace Welririx.UI.Web
 			if (LoadMarkup(applet, view, Path.GetFileName(url)) == null)
 				return Fail("no view " + Path.GetFileName(url));
 			view.Swapped[containerId] = view.Controls.GetRange(before, view.Controls.Count - before);
+			FillBoundGrids(applet, view.Swapped[containerId]);
 			return Result.Success;
 		}
 
@@ -561,9 +563,9 @@ namespace Welririx.UI.Web
 			}
 		}
 
-		private static void FillBoundGrids(ChildVisualApplet applet, View view)
+		private static void FillBoundGrids(ChildVisualApplet applet, IEnumerable<Control> controls)
 		{
-			foreach (Grid grid in view.Controls.OfType<Grid>().Where(g => !string.IsNullOrEmpty(g.Bind)))
+			foreach (Grid grid in controls.OfType<Grid>().Where(g => !string.IsNullOrEmpty(g.Bind)))
 			{
 				IEnumerable items = GetPath(applet.CompList, grid.Bind) as IEnumerable;
 				if (items == null)

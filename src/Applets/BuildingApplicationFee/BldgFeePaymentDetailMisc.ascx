@@ -1,0 +1,2 @@
+<%@ Control Inherits="System.Web.UI.UserControl" %>
+<wx:EditBox id="ebMiscComments" runat="server" Bind="FeePayment.Comments"/>

@@ -1,0 +1,90 @@
+using Welririx.UI.Web;
+using Xunit;
+
+namespace Welririx.CDR.Building.Tests
+{
+	public class PayFeesTests
+	{
+		/// <summary>Fees 5001 (100.00) and 5002 (50.00) selected, a 20.00 credit, and a payment of the amount added.</summary>
+		private static AppletHost PaymentAdded(string method, string amount)
+		{
+			var host = TestData.Application("Overpayment=20.00")
+				.Row("FeeType", "FeeTypeKey=101; FeeCode=BP01; FeeDescription=Plan Review Fee")
+				.Row("FeeType", "FeeTypeKey=105; FeeCode=DP01; IsDeposit=true")
+				.Row("FeeType", "FeeTypeKey=106; FeeCode=AC01; IsAtCost=true")
+				.Fee(5001, 101, 100.00M, 0M).Fee(5002, 101, 50.00M, 0M)
+				.Fee(5006, 105, 100.00M, 100.00M).Fee(5008, 106, 40.00M, 0M)
+				.Row("EscrowAccount", "AccountNumber=E-7001; AccountHolder=3001; AccountBalance=400.00; MinimumAccountBalanceValue=300.00; AccountStatus=Active")
+				.Row("Config", "Name=PayWithEscrowRequiresApproval; Value=true")
+				.Host();
+			host.Open("BldgFeePayApplet", 1001);
+			host.Select("gFeePayGrid", "5001", "5002");
+			host.Click("OnFeeSelect");
+			Assert.Contains("  ebAmountOwed: 130.00", host.Log);
+			host.Click("OnFeePaymentAddRow");
+			host.Set("ddbPaymentMethod", method);
+			host.Click("OnPaymentMethodSelect");
+			host.Set("ebPaymentAmount", amount);
+			if (method == "Escrow")
+				host.Select("gEscrowAccount", "E-7001");
+			host.Click("OnFeePaymentDetailSave");
+			return host;
+		}
+
+		[Fact]
+		public void AnExactPaymentPaysTheFeesAndTheAtCostFeeFromTheDeposit()
+		{
+			var host = PaymentAdded("Cash", "130.00");
+			host.Select("gAtCostFees", "5008");
+			host.Click("OnAtCostFeeSelect");
+
+			host.Click("ConfirmPayment");
+
+			Assert.Equal("Paid", TestData.Value("Fee", "ApplicationFeeKey", 5001, "Status"));
+			Assert.Equal("Paid", TestData.Value("Fee", "ApplicationFeeKey", 5002, "Status"));
+			Assert.Equal("0.00", TestData.Value("Application", "ApplicationKey", 1001, "Overpayment"));
+			var payment = Assert.Single(TestData.Rows("FeePayment", "PaymentMethod", "Cash"));
+			Assert.Equal("130.00", payment["PaymentAmount"]);
+			Assert.Equal(2, TestData.Rows("FeeTransaction", "PaymentKey", (string)payment["PaymentKey"]).Length);
+			Assert.Equal("Paid", TestData.Value("Fee", "ApplicationFeeKey", 5008, "Status"));
+			Assert.Equal("40.00", TestData.Value("Fee", "ApplicationFeeKey", 5006, "DepositUsed"));
+			Assert.Null(host.Current);
+		}
+
+		[Theory]
+		[InlineData("100.00", "message: The payments are less than the fees owed; the fees stay partly unpaid. Pay? (waiting for answer)", "70.00", "0.00")]
+		[InlineData("150.00", "message: The payments are more than the fees owed; the rest is kept as an overpayment. Pay? (waiting for answer)", "100.00", "20.00")]
+		public void AnUnderOrOverPaymentIsConfirmedFirst(string amount, string question, string paidOnFirstFee, string credit)
+		{
+			var host = PaymentAdded("Cash", amount);
+
+			host.Click("ConfirmPayment");
+			Assert.Contains(question, host.Log);
+			Assert.Empty(TestData.Rows("FeePayment", "PaymentMethod", "Cash"));
+			host.Answer("OK");
+
+			Assert.Equal(paidOnFirstFee, TestData.Value("Fee", "ApplicationFeeKey", 5001, "TotalPaidAmount"));
+			Assert.Equal("Paid", TestData.Value("Fee", "ApplicationFeeKey", 5002, "Status"));
+			Assert.Equal(credit, TestData.Value("Application", "ApplicationKey", 1001, "Overpayment"));
+		}
+
+		[Fact]
+		public void AnEscrowPaymentBeyondTheAvailableBalanceNeedsASupervisor()
+		{
+			var host = PaymentAdded("Escrow", "130.00");
+			host.Click("ConfirmPayment");
+			Assert.Contains("== BldgFeeSupervisor.aspx: Supervisor Approval (modal)", host.Log);
+			host.Set("ebUserName", "super");
+			host.Set("ebPassword", "wrong");
+			host.Click("OnApproval");
+			Assert.Contains("validation ebPassword: Invalid Password", host.Log);
+			Assert.Equal("400.00", TestData.Value("EscrowAccount", "AccountNumber", "E-7001", "AccountBalance"));
+
+			host.Set("ebPassword", "S3cret!");
+			host.Click("OnApproval");
+
+			Assert.Equal("270.00", TestData.Value("EscrowAccount", "AccountNumber", "E-7001", "AccountBalance"));
+			Assert.Equal("Paid", TestData.Value("Fee", "ApplicationFeeKey", 5001, "Status"));
+		}
+	}
+}
