@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using Welririx.Core;
+using Welririx.CDR;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
@@ -64,31 +65,14 @@ namespace Welririx.Billing
 		DateTime CardExpirationDate { get; set; }
 	}
 
-	public class Payment : Component, IPayment
+	/// <summary>A billing payment: the fee payment's details with the billing names.</summary>
+	public class Payment : FeePayment, IPayment
 	{
-		public int PaymentKey { get; set; }
 		public string Method { get; set; } = "";
 		public decimal Amount { get; set; }
 		public DateTime ReceivedDateTime { get; set; }
 		public IEmployee ReceivedBy { get; set; }
 		public IAccount Account { get; set; } = new Account();
-		public IEscrowAccount EscrowAccount { get; set; } = new EscrowAccount();
-		public string CheckNumber { get; set; } = "";
-		public string CheckIssuingBank { get; set; } = "";
-		public string CheckAccountholderName { get; set; } = "";
-		public string CheckwriterID { get; set; } = "";
-		public string CardType { get; set; } = "";
-		public string CardNumber { get; set; } = "";
-		public string CardholderName { get; set; } = "";
-		public string CardBank { get; set; } = "";
-		public string CardAuthorization { get; set; } = "";
-		public DateTime CardExpirationDate { get; set; }
-
-		public override object PrimaryKey
-		{
-			get { return PaymentKey; }
-			set { PaymentKey = (int)value; }
-		}
 	}
 
 	public interface ILineItemSetup

@@ -43,16 +43,12 @@ namespace Welririx.Core.Business
 		}
 	}
 
+	/// <summary>A page of the applet and the component it shows; this host opens the pages the applet asks for.</summary>
 	public class BusObjPageItem
 	{
 		public BusObjPageItem(string page, string componentType, string componentId)
 		{
-			Page = page;
-			ComponentId = componentId;
 		}
-
-		public string Page { get; private set; }
-		public string ComponentId { get; private set; }
 	}
 
 	public class BusObjPageCollection : List<BusObjPageItem>

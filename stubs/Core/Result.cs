@@ -8,7 +8,6 @@ namespace Welririx.Core
 	{
 		None = 0,
 		Information = 1,
-		Warning = 2,
 		Error = 3,
 		ERROR = Error,
 		Critical = 4
@@ -62,11 +61,6 @@ namespace Welririx.Core
 		{
 			if (HasFailed)
 				throw new InvalidOperationException(message + ": " + Message);
-		}
-
-		public override string ToString()
-		{
-			return Severity + " " + Code + ": " + Message;
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace Welririx.UI.Web
 	public class CmdShowMessageBox
 	{
 		public enum MessageBoxType { ION_OK, OkCancel, OkiCancelButtons, Warning }
-		public enum MessageBoxButton { OK, Cancel, Cancel2, OKCancelOK, OKCancelCancel, OKCancelDefaultOK }
+		public enum MessageBoxButton { OK, Cancel, Cancel2, OKCancelOK, OKCancelDefaultOK }
 	}
 
 	public class CmdSetPageLevelMsg : PageCommand

@@ -133,7 +133,7 @@ namespace Welririx.UI.Web.Controls
 		}
 	}
 
-	public enum DataType { String, Int, Decimal, DateTime, Bool }
+	public enum DataType { String, Int }
 
 	public class GridColumn
 	{
