@@ -7,7 +7,6 @@ using Welririx.CDR;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
-using Welririx.Resources;
 
 namespace Welririx.Billing
 {
@@ -44,28 +43,16 @@ namespace Welririx.Billing
 		}
 	}
 
-	public interface IPayment : IComponent
+	/// <summary>A billing payment: the fee payment's details (key, escrow account, check and card) with the billing names.</summary>
+	public interface IPayment : IFeePayment
 	{
-		int PaymentKey { get; set; }
 		string Method { get; set; }
 		decimal Amount { get; set; }
 		DateTime ReceivedDateTime { get; set; }
 		IEmployee ReceivedBy { get; set; }
 		IAccount Account { get; set; }
-		IEscrowAccount EscrowAccount { get; set; }
-		string CheckNumber { get; set; }
-		string CheckIssuingBank { get; set; }
-		string CheckAccountholderName { get; set; }
-		string CheckwriterID { get; set; }
-		string CardType { get; set; }
-		string CardNumber { get; set; }
-		string CardholderName { get; set; }
-		string CardBank { get; set; }
-		string CardAuthorization { get; set; }
-		DateTime CardExpirationDate { get; set; }
 	}
 
-	/// <summary>A billing payment: the fee payment's details with the billing names.</summary>
 	public class Payment : FeePayment, IPayment
 	{
 		public string Method { get; set; } = "";
