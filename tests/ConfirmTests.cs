@@ -4,12 +4,12 @@ namespace Welririx.CDR.Building.Tests
 {
 	public class ConfirmTests
 	{
-		private static Welririx.UI.Web.AppletHost CashPaymentDetail()
+		private static Welririx.UI.Web.AppletHost PaymentDetail(string payment = "PaymentMethod=Cash")
 		{
 			var host = TestData.Application()
 				.Row("FeeType", "FeeTypeKey=101; FeeCode=BP01; FeeDescription=Plan Review Fee; BudgetNumber=100-4410")
 				.Fee(5001, 101, 250.00M, 250.00M)
-				.Row("FeePayment", "PaymentKey=4001; ApplicationKey=1001; PaymentMethod=Cash; PaymentAmount=250.00; AmountConfirmed=0; ContactKey=3001")
+				.Row("FeePayment", "PaymentKey=4001; ApplicationKey=1001; " + payment + "; PaymentAmount=250.00; AmountConfirmed=0; ContactKey=3001")
 				.Row("FeeTransaction", "TransactionNumber=6001; TransactionType=Payment; PaymentKey=4001; ApplicationFeeKey=5001; Amount=250.00")
 				.Host();
 			host.Open("BldgFeeConfirmApplet", 1001);
@@ -21,7 +21,7 @@ namespace Welririx.CDR.Building.Tests
 		[Fact]
 		public void ConfirmingTheWholePaymentStoresItAndDropsItFromTheAwaitingList()
 		{
-			var host = CashPaymentDetail();
+			var host = PaymentDetail();
 			Assert.Contains("  ebConfirmAmt: 250.00", host.Log);
 
 			host.Click("OnFeePaymentConfirm");
@@ -37,13 +37,27 @@ namespace Welririx.CDR.Building.Tests
 		[Fact]
 		public void ConfirmingMoreThanThePaymentStoresNothing()
 		{
-			var host = CashPaymentDetail();
+			var host = PaymentDetail();
 
 			host.Set("ebConfirmAmt", "250.01");
 			host.Click("OnFeePaymentConfirm");
 
 			Assert.Contains(host.Log, l => l.StartsWith("message: Invalid Confirmed Amount"));
 			Assert.Equal("0", TestData.Value("FeePayment", "PaymentKey", 4001, "AmountConfirmed"));
+		}
+
+		[Fact]
+		public void ConfirmingACardPaymentStoresTheCommentsAndShowsTheCardOnTheReceipt()
+		{
+			var host = PaymentDetail("PaymentMethod=CreditCard; CardType=Visa; CardNumber=XXXX-4242");
+
+			host.Set("ebComments", "Card batch 311");
+			host.Click("OnFeePaymentConfirm");
+
+			Assert.Equal("250.00", TestData.Value("FeePayment", "PaymentKey", 4001, "AmountConfirmed"));
+			Assert.Equal("Card batch 311", TestData.Value("FeePayment", "PaymentKey", 4001, "Comments"));
+			Assert.Contains("  lbCardNumber: XXXX-4242", host.Log);
+			Assert.Contains("  nbBldgFeeConfirmReceipt: [btnClose]", host.Log);
 		}
 	}
 }

@@ -288,7 +288,9 @@ namespace Welririx.CDR.Building
 			IFeePayment feePayComp = (IFeePayment) CompList.GetByID(m_FeePayment);
 			if(bldgComp!=null && feePayComp!=null)
 			{	// Reload payment to get the current amount confirmed.
+				string sComments = feePayComp.Comments;
 				res = ((IComponent)feePayComp).LoadByKey();
+				feePayComp.Comments = sComments;
 				if(res.IsSuccess)
 				{				
 					blOK = CalculateAmountConfirmed();

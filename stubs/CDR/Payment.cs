@@ -38,6 +38,7 @@ namespace Welririx.CDR
 		string CardBank { get; set; }
 		string CardAuthorization { get; set; }
 		DateTime CardExpirationDate { get; set; }
+		string Comments { get; set; }
 		DataProvider GetProvider();
 		Result GetFeesPaidByPaymentKey(out DataSet fees);
 	}

@@ -12,6 +12,5 @@
 	<wx:GridColumn id="gcPaymentAmt"/>
 </wx:Grid>
 <wx:NavigationBar id="nbBldgFeeConfirmReceipt" runat="server">
-	<wx:Button id="btnPrevious" runat="server" Text="Previous" Predefined="Previous" Event="OnFeeConfirmPrevious"/>
 	<wx:Button id="btnClose" runat="server" Text="Close" Event="OnFeeConfirmClose"/>
 </wx:NavigationBar>

@@ -171,7 +171,7 @@ namespace Welririx.CDR.Building
 			DataRow row = Store.Row("FeePayment", "PaymentKey", payment.PaymentKey);
 			if (row == null)
 				return NotFound("payment", payment.PaymentKey);
-			Store.Set(row, "AmountConfirmed", payment.AmountConfirmed);
+			Store.Write(row, payment, "AmountConfirmed", "Comments");
 			return Result.Success;
 		}
 

@@ -1,0 +1,5 @@
+<%@ Control Inherits="System.Web.UI.UserControl" %>
+<wx:EditBox id="ebMiscAmt" runat="server" Bind="FeePayment.PaymentAmount"/>
+<wx:EditBox id="ebAmtConfirmed" runat="server" Bind="FeePayment.AmountConfirmed"/>
+<wx:EditBox id="ebConfirmAmt" runat="server" ValueType="Decimal"/>
+<wx:EditBox id="ebComments" runat="server" Bind="FeePayment.Comments"/>
