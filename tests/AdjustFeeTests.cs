@@ -38,6 +38,25 @@ namespace Welririx.CDR.Building.Tests
 		}
 
 		[Fact]
+		public void AFeeAdjustedToNoMoreThanWasPaidOnItIsPaid()
+		{
+			var host = TestData.Application()
+				.Row("FeeType", "FeeTypeKey=103; FeeCode=BP03; FeeDescription=Inspection Fee")
+				.Fee(5003, 103, 170.00M, 100.00M, "Quantity=2; Value=85.00").Host();
+			host.Open("BldgAdjustFeeApplet", 5003, 1001);
+
+			host.Set("cbAjustFee", "true");
+			host.Click("EnableEditableFields");
+			host.Set("ebQtyDecVal", "1");
+			host.Click("OnQtyChange");
+			host.Set("ebAdjustmentReason", "One inspection");
+			host.Click("OnSave");
+
+			Assert.Equal("85.00", TestData.Value("Fee", "ApplicationFeeKey", 5003, "TotalCharged"));
+			Assert.Equal("Paid", TestData.Value("Fee", "ApplicationFeeKey", 5003, "Status"));
+		}
+
+		[Fact]
 		public void AFeeOutsideTheUsersRightsIsNotListed()
 		{
 			var host = TwoFees().Host("ann");

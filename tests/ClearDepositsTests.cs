@@ -23,6 +23,9 @@ namespace Welririx.CDR.Building.Tests
 			var cleared = TestData.Rows("FeeTransaction", "TransactionType", "DepositClear");
 			Assert.Equal("800.00", cleared[0]["Amount"]);
 			Assert.Equal("Project withdrawn", cleared[0]["AdjustmentReason"]);
+			host.Open("BldgFeeClearDepositsApplet", 1001);
+			Assert.False(TestData.Listed(host, 5006));
+			Assert.True(TestData.Listed(host, 5007));
 		}
 	}
 }

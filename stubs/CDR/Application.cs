@@ -60,7 +60,7 @@ namespace Welririx.CDR
 
 		public decimal TotalDeposits { get { return DepositFees().Sum(f => f.DepositBalance); } }
 
-		/// <summary>The deposits: paid-in deposit fees, with what is left of each.</summary>
+		/// <summary>The deposits: deposit fees with a balance left, with what is left of each.</summary>
 		public IFeeCollection Deposits
 		{
 			get
@@ -83,7 +83,7 @@ namespace Welririx.CDR
 
 		internal IEnumerable<Fee> DepositFees()
 		{
-			return Fees(f => f.IsDeposit && f.TotalPaidAmount > 0.0M);
+			return Fees(f => f.IsDeposit && f.DepositBalance > 0.0M);
 		}
 
 		private List<Fee> Unpaid(bool atCost)
@@ -163,7 +163,8 @@ namespace Welririx.CDR
 
 		public Result GetUnpaidFees(out DataSet fees, CDRProductFamily family, bool includeAtCost, bool includeHidden)
 		{
-			return GetUnpaidFees(out fees, family);
+			fees = Wrap(FeeTable(Fees(f => f.FeeStatus == FeeStatus.Unpaid && (includeAtCost || !f.IsAtCost) && (includeHidden || !f.IsHiddenInApplication))));
+			return Result.Success;
 		}
 
 		public Result GetUnpaidFees(out IFeeCollection fees, CDRProductFamily family)

@@ -163,13 +163,19 @@ namespace Welririx.CDR
 			return status == FeeStatus.Paid ? "Paid" : status == FeeStatus.Waived ? "Waived" : status == FeeStatus.Issued ? "Issued" : "Unpaid";
 		}
 
-		/// <summary>Adds the amount to what was paid on the fee; it is paid once nothing is left to pay.</summary>
+		/// <summary>The status the fee row's amounts give: Waived if waived, Paid once what was paid covers the total, else Unpaid.</summary>
+		internal static void SetStatus(DataRow row, bool waived)
+		{
+			decimal unpaid = Store.Dec(row, "TotalCharged") - Store.Dec(row, "TotalPaidAmount") - Store.Dec(row, "RefundedAmount");
+			Store.Set(row, "Status", StatusText(waived ? FeeStatus.Waived : unpaid <= 0.0M ? FeeStatus.Paid : FeeStatus.Unpaid));
+		}
+
+		/// <summary>Adds the amount to what was paid on the fee; a waived fee stays waived.</summary>
 		internal void Pay(decimal amount)
 		{
 			DataRow row = Row;
 			Store.Set(row, "TotalPaidAmount", Store.Dec(row, "TotalPaidAmount") + amount);
-			Load(row);
-			Store.Set(row, "Status", StatusText(UnpaidAmount == 0.0M ? FeeStatus.Paid : FeeStatus.Unpaid));
+			SetStatus(row, Store.Str(row, "Status") == StatusText(FeeStatus.Waived));
 			Load(row);
 		}
 
@@ -180,7 +186,7 @@ namespace Welririx.CDR
 				return NotFound("fee", ApplicationFeeKey);
 			Store.Write(row, this, "Quantity", "Value", "IsWaived", "IsHiddenInApplication", "Comments");
 			Store.Set(row, "TotalCharged", TotalAmount);
-			Store.Set(row, "Status", StatusText(IsWaived ? FeeStatus.Waived : FeeStatus.Unpaid));
+			SetStatus(row, IsWaived);
 			DataRow txn = FeeTransaction.Record(Application.ApplicationKey, "Adjustment", TotalAmount - oldFee.TotalAmount, null);
 			Store.Set(txn, "ApplicationFeeKey", ApplicationFeeKey);
 			Store.Set(txn, "OldAmount", oldFee.TotalAmount);

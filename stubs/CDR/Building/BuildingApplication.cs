@@ -143,14 +143,24 @@ namespace Welririx.CDR.Building
 			return TakeBack(payment, "Reversed", "Reversal", transaction);
 		}
 
-		/// <summary>The payment is voided or reversed: every fee it paid owes that amount again and the credit it left is removed.</summary>
+		/// <summary>The payment is voided or reversed: every fee it paid owes that amount again and the credit it left is removed;
+		/// refused when that credit or a deposit it paid has since been used, refunded or transferred.</summary>
 		private Result TakeBack(IFeePayment payment, string status, string type, IFeeTransaction details)
 		{
 			DataRow row = Store.Row("FeePayment", "PaymentKey", payment.PaymentKey);
 			if (row == null)
 				return NotFound("payment", payment.PaymentKey);
+			List<DataRow> paidRows = Store.Rows("FeeTransaction", r => Store.Int(r, "PaymentKey") == payment.PaymentKey && Store.Str(r, "TransactionType") == "Payment").ToList();
+			if (Store.Dec(row, "OverpaymentAmount") > m_Application.TotalOverpayments)
+				return new Result(this, 0x29FDFB, ResultSeverity.Error, "The overpayment credit of this payment has since been used, refunded or transferred");
+			foreach (DataRow paid in paidRows)
+			{
+				Fee fee = new Fee().Load(Store.Row("Fee", "ApplicationFeeKey", Store.Int(paid, "ApplicationFeeKey")));
+				if (fee.IsDeposit && Store.Dec(paid, "Amount") > fee.DepositBalance)
+					return new Result(this, 0x29FDFC, ResultSeverity.Error, "Deposit " + fee.ApplicationFeeKey + " paid by this payment has since been used, cleared or refunded");
+			}
 			Store.Set(row, "Status", status);
-			foreach (DataRow paid in Store.Rows("FeeTransaction", r => Store.Int(r, "PaymentKey") == payment.PaymentKey && Store.Str(r, "TransactionType") == "Payment"))
+			foreach (DataRow paid in paidRows)
 			{
 				Fee fee = new Fee { ApplicationFeeKey = Store.Int(paid, "ApplicationFeeKey") };
 				fee.LoadByKey();
@@ -276,6 +286,7 @@ namespace Welririx.CDR.Building
 				Fee fee = new Fee().Load(Store.Row("Fee", "ApplicationFeeKey", key));
 				Store.Set(fee.Row, "Value", fee.FeeTypeVersion.UnitValue);
 				Store.Set(fee.Row, "TotalCharged", fee.FeeTypeVersion.Amount(fee.FeeTypeVersion.UnitValue, fee.Quantity));
+				Fee.SetStatus(fee.Row, fee.FeeStatus == FeeStatus.Waived);
 			}
 			return Result.Success;
 		}
