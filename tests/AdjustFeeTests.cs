@@ -57,6 +57,20 @@ namespace Welririx.CDR.Building.Tests
 		}
 
 		[Fact]
+		public void TheDisabledSaveOfAPaidFeeDoesNothing()
+		{
+			var host = TestData.Application().Row("FeeType", "FeeTypeKey=101; FeeCode=BP01")
+				.Fee(5001, 101, 125.00M, 125.00M, "Quantity=1; Value=125.00").Host("super");
+			host.Open("BldgAdjustFeeApplet", 5001, 1001);
+
+			host.Click("OnSave");
+
+			Assert.Contains("nbbtnSave is disabled", host.Log);
+			Assert.Equal("Paid", TestData.Value("Fee", "ApplicationFeeKey", 5001, "Status"));
+			Assert.Empty(TestData.Rows("FeeTransaction", "TransactionType", "Adjustment"));
+		}
+
+		[Fact]
 		public void AFeeOutsideTheUsersRightsIsNotListed()
 		{
 			var host = TwoFees().Host("ann");

@@ -16,6 +16,8 @@ namespace Welririx.CDR.Building.Tests
 				.Fee(5006, 105, 100.00M, 100.00M).Fee(5008, 106, 40.00M, 0M)
 				.Row("EscrowAccount", "AccountNumber=E-7001; AccountHolder=3001; AccountBalance=400.00; MinimumAccountBalanceValue=300.00; AccountStatus=Active")
 				.Row("Config", "Name=PayWithEscrowRequiresApproval; Value=true")
+				.Row("Contact", "ContactKey=3002; FirstName=John; LastName=Smith")
+				.Row("Applicant", "ApplicantKey=2002; ApplicationKey=1001; ContactKey=3002")
 				.Host();
 			host.Open("BldgFeePayApplet", 1001);
 			host.Select("gFeePayGrid", "5001", "5002");
@@ -52,8 +54,8 @@ namespace Welririx.CDR.Building.Tests
 		}
 
 		[Theory]
-		[InlineData("100.00", "message: The payments are less than the fees owed; the fees stay partly unpaid. Pay? (waiting for answer)", "70.00", "0.00")]
-		[InlineData("150.00", "message: The payments are more than the fees owed; the rest is kept as an overpayment. Pay? (waiting for answer)", "100.00", "20.00")]
+		[InlineData("100.00", "message: The payments are less than the fees owed; the fees stay partly unpaid. Pay? (waiting for answer: OK | Cancel | Cancel2)", "70.00", "0.00")]
+		[InlineData("150.00", "message: The payments are more than the fees owed; the rest is kept as an overpayment. Pay? (waiting for answer: OK | Cancel | Cancel2)", "100.00", "20.00")]
 		public void AnUnderOrOverPaymentIsConfirmedFirst(string amount, string question, string paidOnFirstFee, string credit)
 		{
 			var host = PaymentAdded("Cash", amount);
@@ -74,6 +76,9 @@ namespace Welririx.CDR.Building.Tests
 			var host = PaymentAdded("Escrow", "130.00");
 			host.Click("ConfirmPayment");
 			Assert.Contains("== BldgFeeSupervisor.aspx: Supervisor Approval (modal)", host.Log);
+			host.Set("ebPassword", "S3cret!");
+			host.Click("OnApproval");
+			Assert.Contains("validation ebUserName: a value is required", host.Log);
 			host.Set("ebUserName", "super");
 			host.Set("ebPassword", "wrong");
 			host.Click("OnApproval");
@@ -85,6 +90,20 @@ namespace Welririx.CDR.Building.Tests
 
 			Assert.Equal("270.00", TestData.Value("EscrowAccount", "AccountNumber", "E-7001", "AccountBalance"));
 			Assert.Equal("Paid", TestData.Value("Fee", "ApplicationFeeKey", 5001, "Status"));
+		}
+
+		[Fact]
+		public void CancellingTheApplicantChangeKeepsThePaymentWithTheFirstApplicant()
+		{
+			var host = PaymentAdded("Escrow", "100.00");
+			host.Select("gApplicants", "2002");
+			host.Click("OngApplicantsSelect");
+
+			host.Answer("Cancel");
+			host.Click("ConfirmPayment");
+			host.Answer("OK");
+
+			Assert.Equal("3001", TestData.Rows("FeePayment", "PaymentMethod", "Escrow")[0]["ContactKey"]);
 		}
 	}
 }

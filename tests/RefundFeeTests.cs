@@ -26,6 +26,23 @@ namespace Welririx.CDR.Building.Tests
 		}
 
 		[Fact]
+		public void ARefundAmountThatIsNoNumberIsRefused()
+		{
+			var host = TestData.Application().Row("FeeType", "FeeTypeKey=101; FeeCode=BP01; IsRefundable=true")
+				.Fee(5001, 101, 125.00M, 125.00M).Host();
+			host.Open("BldgFeeRefundApplet", 1001);
+			host.Select("gFeeRefundGrid", "5001");
+			host.Click("OnFeeRefundGridNext");
+
+			host.Set("ebRefundAmount", "4O.00");
+			host.Click("OnFeeRefund");
+
+			Assert.Equal("validation ebRefundAmount: invalid value 4O.00", host.Log[host.Log.Count - 1]);
+			Assert.Equal("125.00", TestData.Value("Fee", "ApplicationFeeKey", 5001, "TotalPaidAmount"));
+			Assert.Empty(TestData.Rows("FeeTransaction", "TransactionType", "Refund"));
+		}
+
+		[Fact]
 		public void ARefundApprovedBySupervisorLowersWhatWasPaid()
 		{
 			var host = SupervisorPage("50.00");

@@ -40,6 +40,7 @@ namespace Welririx.UI.Web
 		private readonly List<ChildVisualApplet> m_Applets = new List<ChildVisualApplet>();
 		private ChildVisualApplet m_Waiting;
 		private EventDelegate m_WaitingCallback;
+		private IDictionary m_WaitingButtons;
 		private bool m_KeepEdits;
 
 		public AppletHost(DataSet data, string userName, TextWriter output = null)
@@ -86,6 +87,8 @@ namespace Welririx.UI.Web
 				return Fail("no handler " + handler);
 			Control source = applet.Views.SelectMany(v => v.Controls).LastOrDefault(c => c.ID != null &&
 				new[] { "Event", "DeleteEvent" }.Any(p => handler.Equals(Property(c, p))));
+			if (Disabled(source))
+				return Fail(source.ID + " is disabled");
 			applet.Context.SourceID = source == null ? "" : source.ID;
 			Grid grid = source as Grid;
 			if (grid != null && handler == grid.DeleteEvent)
@@ -99,6 +102,8 @@ namespace Welririx.UI.Web
 
 		public Result Set(string id, string value)
 		{
+			if (Disabled(Find(Current, id, true)))
+				return Fail(id + " is disabled");
 			Result result = SetValue(Current, id, value);
 			if (result.HasFailed)
 				Print(result.Message);
@@ -134,9 +139,12 @@ namespace Welririx.UI.Web
 			return result;
 		}
 
+		/// <summary>Answers with the value of the box's button of this name.</summary>
 		public Result Answer(string button)
 		{
-			return Resume("answer", new object[] { button });
+			if (m_WaitingButtons != null && !m_WaitingButtons.Contains(button))
+				return Fail("the box has no button " + button);
+			return Resume("answer", new object[] { m_WaitingButtons == null ? button : m_WaitingButtons[button].ToString() });
 		}
 
 		/// <summary>Values of the form Bind=Value become the cells of one selected grid row (its key the first).</summary>
@@ -257,6 +265,7 @@ namespace Welririx.UI.Web
 				return Fail("nothing waits for an " + kind);
 			m_Waiting = null;
 			m_WaitingCallback = null;
+			m_WaitingButtons = null;
 			return Event(applet, () => callback(args));
 		}
 
@@ -371,13 +380,14 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 
-		internal Result Message(ChildVisualApplet applet, string text, EventDelegate callback)
+		internal Result Message(ChildVisualApplet applet, string text, EventDelegate callback, IDictionary buttons)
 		{
-			Print("message: " + text + (callback == null ? "" : " (waiting for answer)"));
+			Print("message: " + text + (callback == null ? "" : " (waiting for answer: " + string.Join(" | ", buttons.Keys.Cast<string>()) + ")"));
 			if (callback != null)
 			{
 				m_Waiting = applet;
 				m_WaitingCallback = callback;
+				m_WaitingButtons = buttons;
 			}
 			return Result.Success;
 		}
@@ -400,9 +410,50 @@ namespace Welririx.UI.Web
 			if (control == null)
 				return Result.Failed("no control " + id);
 			control.Value = value;
-			if (!string.IsNullOrEmpty(control.Bind) && !(control is Grid))
-				SetPath(applet, control.Bind, control.Value, id);
+			if (!Fits(applet, (Control)control) || !string.IsNullOrEmpty(control.Bind) && !(control is Grid) && !SetPath(applet, control.Bind, control.Value))
+				return Result.Failed("validation " + id + ": invalid value " + value);
 			return Result.Success;
+		}
+
+		/// <summary>False, with a validation message for each, when an edit box of the open page is required and empty or its text does not fit.</summary>
+		internal bool ValidatePage(ChildVisualApplet applet)
+		{
+			bool valid = true;
+			foreach (EditBox box in applet.Views.Last().Controls.OfType<EditBox>().Where(b => b.Visible))
+			{
+				string message = box.Required && box.Text.Trim().Length == 0 ? "a value is required" : Fits(applet, box) ? null : "invalid value " + box.Text;
+				if (message != null)
+					applet.SetValidationMessage(box.ID, message);
+				valid = valid && message == null;
+			}
+			return valid;
+		}
+
+		/// <summary>Whether the text of an edit box converts to its ValueType, else to the type of what it is bound to.</summary>
+		private bool Fits(ChildVisualApplet applet, Control control)
+		{
+			EditBox box = control as EditBox;
+			if (box == null || box.Text.Trim().Length == 0)
+				return true;
+			if (box.ValueType == "Decimal")
+				return box.Value != null;
+			object owner;
+			PropertyInfo property = BoundProperty(applet, box.Bind, out owner);
+			try
+			{
+				ConvertTo(box.Text, property == null ? typeof(string) : property.PropertyType);
+				return true;
+			}
+			catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException)
+			{
+				return false;
+			}
+		}
+
+		private static bool Disabled(Control control)
+		{
+			System.Web.UI.WebControls.WebControl web = control as System.Web.UI.WebControls.WebControl;
+			return web != null && !web.Enabled;
 		}
 
 		internal Result Enable(ChildVisualApplet applet, string id, bool enabled)
@@ -557,8 +608,8 @@ namespace Welririx.UI.Web
 				if (string.IsNullOrEmpty(bound.Bind))
 					continue;
 				if (toComponents)
-					SetPath(applet, bound.Bind, bound.Value, control.ID);
-				else if (Resolves(applet.CompList, bound.Bind))
+					SetPath(applet, bound.Bind, bound.Value);
+				else if (Resolves(applet.CompList, bound.Bind) && Fits(applet, control))
 					bound.Value = GetPath(applet.CompList, bound.Bind);
 			}
 		}
@@ -602,20 +653,28 @@ namespace Welririx.UI.Web
 			return parent != null && (parent is ComponentList || parent.GetType().GetProperty(path.Substring(dot + 1)) != null);
 		}
 
-		private void SetPath(ChildVisualApplet applet, string path, object value, string id)
+		private static PropertyInfo BoundProperty(ChildVisualApplet applet, string path, out object owner)
 		{
-			int dot = path.LastIndexOf('.');
-			object owner = dot < 0 ? null : GetPath(applet.CompList, path.Substring(0, dot));
-			PropertyInfo property = owner == null ? null : owner.GetType().GetProperty(path.Substring(dot + 1));
+			int dot = path == null ? -1 : path.LastIndexOf('.');
+			owner = dot < 0 ? null : GetPath(applet.CompList, path.Substring(0, dot));
+			return owner == null ? null : owner.GetType().GetProperty(path.Substring(dot + 1));
+		}
+
+		/// <summary>Sets the bound property; false when the value does not convert to its type (the property keeps its value).</summary>
+		private static bool SetPath(ChildVisualApplet applet, string path, object value)
+		{
+			object owner;
+			PropertyInfo property = BoundProperty(applet, path, out owner);
 			if (property == null || !property.CanWrite)
-				return;
+				return true;
 			try
 			{
 				property.SetValue(owner, ConvertTo(value, property.PropertyType));
+				return true;
 			}
-			catch (FormatException)
+			catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException)
 			{
-				Print("validation " + id + ": invalid value " + value);
+				return false;
 			}
 		}
 

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web.UI;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
@@ -175,7 +176,7 @@ namespace Welririx.UI.Web
 
 		public bool ValidatePageControls()
 		{
-			return true;
+			return Host.ValidatePage(this);
 		}
 
 		public Result ValidateChildApplets()
@@ -254,22 +255,29 @@ namespace Welririx.UI.Web
 		#region Message boxes
 		public Result OpenMessageBox(string text)
 		{
-			return Host.Message(this, text, null);
+			return Host.Message(this, text, null, null);
 		}
 
 		public Result OpenMessageBox(string text, CmdShowMessageBox.MessageBoxType type)
 		{
-			return Host.Message(this, text, null);
+			return Host.Message(this, text, null, null);
 		}
 
+		/// <summary>An OkCancel box answers OK as OKCancelOK.</summary>
 		public Result OpenMessageBox(string text, CmdShowMessageBox.MessageBoxType type, EventDelegate callback, CmdShowMessageBox.MessageBoxButton defaultButton)
 		{
-			return Host.Message(this, text, callback);
+			Dictionary<string, CmdShowMessageBox.MessageBoxButton> buttons = new Dictionary<string, CmdShowMessageBox.MessageBoxButton> { { "OK", CmdShowMessageBox.MessageBoxButton.OK } };
+			if (type == CmdShowMessageBox.MessageBoxType.OkCancel)
+			{
+				buttons["OK"] = CmdShowMessageBox.MessageBoxButton.OKCancelOK;
+				buttons["Cancel"] = CmdShowMessageBox.MessageBoxButton.Cancel;
+			}
+			return Host.Message(this, text, callback, buttons);
 		}
 
 		public Result OpenMessageBox(string text, CmdShowMessageBox.MessageBoxType type, string title, string icon, EventDelegate callback, CmdShowMessageBox.MessageBoxButton[] buttons)
 		{
-			return Host.Message(this, text, callback);
+			return Host.Message(this, text, callback, buttons.ToDictionary(b => b.ToString()));
 		}
 
 		public void OpenErrorBox(Exception e)

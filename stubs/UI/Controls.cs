@@ -37,12 +37,20 @@ namespace Welririx.UI.Web.Controls
 
 		public string Bind { get; set; }
 		public string Event { get; set; }
-		/// <summary>"Decimal" makes the value a decimal; otherwise it is the text.</summary>
+		/// <summary>"Decimal" makes the value a decimal (none while the text is not one); otherwise it is the text.</summary>
 		public string ValueType { get; set; }
+		/// <summary>The page does not validate while the box is empty.</summary>
+		public bool Required { get; set; }
 
 		public object Value
 		{
-			get { return ValueType == "Decimal" ? (object)(Text.Length == 0 ? 0.0M : decimal.Parse(Text, CultureInfo.InvariantCulture)) : Text; }
+			get
+			{
+				decimal value;
+				if (ValueType != "Decimal")
+					return Text;
+				return Text.Length == 0 ? 0.0M : decimal.TryParse(Text, NumberStyles.Number, CultureInfo.InvariantCulture, out value) ? (object)value : null;
+			}
 			set { Text = Converter.CastToString(value); }
 		}
 	}
@@ -166,6 +174,7 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>The handler that deletes the selected rows (their keys go to DeletedKeys).</summary>
 		public string DeleteEvent { get; set; }
 		public GridState State { get; set; } = new GridState();
+		public bool SingleSelect { get { return State.SingleSelect; } set { State.SingleSelect = value; } }
 		public List<GridColumn> Columns { get { return State.Columns; } }
 
 		public object Value
@@ -188,6 +197,8 @@ namespace Welririx.UI.Web.Controls
 	public class GridState
 	{
 		public List<GridColumn> Columns { get; } = new List<GridColumn>();
+		/// <summary>The grid holds one selected row at a time.</summary>
+		public bool SingleSelect { get; set; }
 		public List<GridRow> Rows { get; } = new List<GridRow>();
 		public List<GridRow> UpdatedRows { get; } = new List<GridRow>();
 		public ArrayList DeletedKeys { get; } = new ArrayList();
@@ -228,8 +239,13 @@ namespace Welririx.UI.Web.Controls
 
 		public Result SelectRowByKey(object key, bool select)
 		{
-			foreach (GridRow row in Rows.Where(r => Converter.CastToString(r.Key) == Converter.CastToString(key)))
-				row.Selected = select;
+			foreach (GridRow row in Rows)
+			{
+				if (Converter.CastToString(row.Key) == Converter.CastToString(key))
+					row.Selected = select;
+				else if (select && SingleSelect)
+					row.Selected = false;
+			}
 			return Result.Success;
 		}
 

@@ -11,7 +11,7 @@
 		<wx:GridColumn id="gcTotalAmount" Bind="Fee.TotalAmount"/>
 		<wx:GridColumn id="gcUnpaidAmt" Bind="Fee.UnpaidAmount"/>
 	</wx:Grid>
-	<wx:Grid id="gApplicants" runat="server" Event="OngApplicantsSelect">
+	<wx:Grid id="gApplicants" runat="server" Event="OngApplicantsSelect" SingleSelect="true">
 		<wx:GridColumn id="gcBldgApplicantKey" Bind="ApplicantKey"/>
 		<wx:GridColumn id="gcContactKey" Bind="Contact.ContactKey"/>
 		<wx:GridColumn id="gcName" Bind="Name"/>

@@ -5,8 +5,8 @@
 		<wx:GridColumn id="gcAccountBalance" Bind="AccountBalance"/>
 		<wx:GridColumn id="gcAvailableBalance" Bind="AvailableBalance"/>
 	</wx:Grid>
-	<wx:EditBox id="ebUserName" runat="server" Bind="SupervisorApproval.Supervisor.UserName"/>
-	<wx:EditBox id="ebPassword" runat="server"/>
+	<wx:EditBox id="ebUserName" runat="server" Bind="SupervisorApproval.Supervisor.UserName" Required="true"/>
+	<wx:EditBox id="ebPassword" runat="server" Required="true"/>
 </wx:GroupBox>
 <wx:GroupBox id="gbComments" runat="server">
 	<wx:HTMLComments id="HTMLSupervisorComments" runat="server"/>
