@@ -437,17 +437,9 @@ namespace Welririx.UI.Web
 				return true;
 			if (box.ValueType == "Decimal")
 				return box.Value != null;
-			object owner;
+			object owner, converted;
 			PropertyInfo property = BoundProperty(applet, box.Bind, out owner);
-			try
-			{
-				ConvertTo(box.Text, property == null ? typeof(string) : property.PropertyType);
-				return true;
-			}
-			catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException)
-			{
-				return false;
-			}
+			return property == null || TryConvert(box.Text, property.PropertyType, out converted);
 		}
 
 		private static bool Disabled(Control control)
@@ -663,17 +655,26 @@ namespace Welririx.UI.Web
 		/// <summary>Sets the bound property; false when the value does not convert to its type (the property keeps its value).</summary>
 		private static bool SetPath(ChildVisualApplet applet, string path, object value)
 		{
-			object owner;
+			object owner, converted;
 			PropertyInfo property = BoundProperty(applet, path, out owner);
 			if (property == null || !property.CanWrite)
 				return true;
+			if (!TryConvert(value, property.PropertyType, out converted))
+				return false;
+			property.SetValue(owner, converted);
+			return true;
+		}
+
+		private static bool TryConvert(object value, Type type, out object converted)
+		{
 			try
 			{
-				property.SetValue(owner, ConvertTo(value, property.PropertyType));
+				converted = ConvertTo(value, type);
 				return true;
 			}
 			catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException)
 			{
+				converted = null;
 				return false;
 			}
 		}
