@@ -43,6 +43,15 @@ namespace Welririx.CDR.Building.Tests
 		}
 
 		[Fact]
+		public void ARefundAmountThatIsNoNumberDoesNotReachTheSupervisor()
+		{
+			var host = SupervisorPage("4O.00");
+
+			Assert.DoesNotContain(host.Log, l => l.StartsWith("== BldgFeeRefundSupervisor.aspx"));
+			Assert.Empty(TestData.Rows("FeeTransaction", "TransactionType", "Refund"));
+		}
+
+		[Fact]
 		public void ARefundApprovedBySupervisorLowersWhatWasPaid()
 		{
 			var host = SupervisorPage("50.00");
@@ -79,11 +88,22 @@ namespace Welririx.CDR.Building.Tests
 			var host = SupervisorPage("100.00", "ApplicationFeeKey=5002; ApplicationKey=1001; FeeType=102; TotalCharged=-30.00; TotalPaidAmount=-30.00; Status=Paid");
 
 			host.Click("OnFeeRefund");
-			Assert.Contains(host.Log, l => l.Contains("tbFeeRefundConfirm: Discount fee(s) have been applied to this fee.  $70.00 can be refunded."));
+			Assert.Contains(host.Log, l => l.Contains("tbFeeRefundConfirm: Discount fee(s) have been applied to this fee.  $95.00 can be refunded."));
 			Assert.Empty(TestData.Rows("FeeTransaction", "TransactionType", "Refund"));
 			host.Click("OnFeeRefundConfirmOK");
 
-			Assert.Equal("70.00", TestData.Rows("FeeTransaction", "TransactionType", "Refund")[0]["Amount"]);
+			Assert.Equal("95.00", TestData.Rows("FeeTransaction", "TransactionType", "Refund")[0]["Amount"]);
+		}
+
+		[Fact]
+		public void ARefundLeavingThePaidDiscountCoveredIsNotCut()
+		{
+			var host = SupervisorPage("10.00", "ApplicationFeeKey=5002; ApplicationKey=1001; FeeType=102; TotalCharged=-30.00; TotalPaidAmount=-30.00; Status=Paid");
+
+			host.Click("OnFeeRefund");
+
+			Assert.DoesNotContain(host.Log, l => l.Contains("tbFeeRefundConfirm"));
+			Assert.Equal("10.00", TestData.Rows("FeeTransaction", "TransactionType", "Refund")[0]["Amount"]);
 		}
 	}
 }

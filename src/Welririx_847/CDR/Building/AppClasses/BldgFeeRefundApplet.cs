@@ -319,7 +319,7 @@ namespace Welririx.CDR.Building
 			Result res = Result.Success;
 
 			IFee fee = (IFee)CompList.GetByID(m_Fee);
-			bool bValidAmount = true;
+			bool bValidAmount = ValidatePageControls();
 			//Check to ensure valid refund amount
 			if (fee.TotalPaidAtCost != (decimal)0.0)
 			{
@@ -487,7 +487,7 @@ namespace Welririx.CDR.Building
 				{
 					//Get the reserved amount for discount fee					
 					dRefundDiscountBalance = (decimal)balances.GetValue(1);
-					dmAvailRefundBal = fee.TotalAmount + dRefundDiscountBalance;
+					dmAvailRefundBal = (fee.TotalPaidAtCost != (decimal)0.0 ? fee.TotalPaidAtCost : fee.TotalPaidAmount) + dRefundDiscountBalance;
 					SaveStateValue("AvailRefundAmt", dmAvailRefundBal);
 				}
 			}
