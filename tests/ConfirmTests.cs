@@ -44,6 +44,11 @@ namespace Welririx.CDR.Building.Tests
 
 			Assert.Contains(host.Log, l => l.StartsWith("message: Invalid Confirmed Amount"));
 			Assert.Equal("0", TestData.Value("FeePayment", "PaymentKey", 4001, "AmountConfirmed"));
+
+			host.Set("ebConfirmAmt", "abc");
+			host.Click("OnFeePaymentConfirm");
+
+			Assert.DoesNotContain(host.Log, l => l.StartsWith("== BldgFeeConfirmReceipt.aspx"));
 		}
 
 		[Fact]

@@ -286,7 +286,7 @@ namespace Welririx.CDR.Building
 
 			IBuildingApplication bldgComp = (IBuildingApplication) CompList.GetByID(m_Bldg);
 			IFeePayment feePayComp = (IFeePayment) CompList.GetByID(m_FeePayment);
-			if(bldgComp!=null && feePayComp!=null)
+			if(bldgComp!=null && feePayComp!=null && ValidatePageControls())
 			{	// Reload payment to get the current amount confirmed.
 				string sComments = feePayComp.Comments;
 				res = ((IComponent)feePayComp).LoadByKey();
