@@ -57,6 +57,19 @@ namespace Welririx.CDR.Building.Tests
 		}
 
 		[Fact]
+		public void AFeeSavedWithoutAdjustingKeepsItsAmount()
+		{
+			var host = TwoFees().Fee(5006, 104, 50.00M, 0M, "Quantity=6; Value=7.50").Host();
+			host.Open("BldgAdjustFeeApplet", 5006, 1001);
+
+			host.Set("ebComments", "Minimum charge of the surcharge");
+			host.Click("OnSave");
+
+			Assert.Equal("50.00", TestData.Value("Fee", "ApplicationFeeKey", 5006, "TotalCharged"));
+			Assert.Equal("Minimum charge of the surcharge", TestData.Value("Fee", "ApplicationFeeKey", 5006, "Comments"));
+		}
+
+		[Fact]
 		public void TheDisabledSaveOfAPaidFeeDoesNothing()
 		{
 			var host = TestData.Application().Row("FeeType", "FeeTypeKey=101; FeeCode=BP01")

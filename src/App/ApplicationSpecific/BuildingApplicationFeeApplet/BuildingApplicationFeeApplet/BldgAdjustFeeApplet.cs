@@ -419,7 +419,8 @@ namespace Welririx.CDR.Building
             {
                 IFee fee = (IFee)this.CompList.GetByID(m_Fee);
                 IFee feeOld = (IFee)this.CompList.GetByID(m_OldFee);
-                res = OnValueChange();
+                if (GetControlValueContaining<bool>("cbAjustFee"))
+                    res = OnValueChange();
 
                 if (res.IsSuccess && CurrentUser.HasPurchasedServerLicense("CDR Billing"))
                 {
