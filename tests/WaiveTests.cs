@@ -22,6 +22,10 @@ namespace Welririx.CDR.Building.Tests
 			host.Select("gFeeWaiveGrid", "5003", "5005");
 			host.Click("OnFeeSelect");
 			Assert.Contains("  ebTotalSelectedFees: 250.00", host.Log);
+			host.Select("gFeeWaiveGrid");
+			host.Click("OnFeeSelect");
+			Assert.Contains("  ebTotalSelectedFees: 0.0", host.Log);
+			host.Select("gFeeWaiveGrid", "5003", "5005");
 			host.Set("ebWaiveComment", "Council resolution 26-14");
 			host.Set("cbHideInApplication", "true");
 			host.Click("OnFeeWaive");

@@ -386,9 +386,9 @@ namespace Welririx.CDR.Building
 				GridState gsFeeWaiveGrid = this.GetControlValue(strGridID) as GridState;
 				if (gsFeeWaiveGrid != null)
 				{
+					m_TotalSelectedFees = 0.0M;
 					if (gsFeeWaiveGrid.SelectedRows.Count > 0)
 					{
-						m_TotalSelectedFees = 0.0M;
 						SelectedFeesList.Clear();
 						foreach (GridState.GridRow row in gsFeeWaiveGrid.SelectedRows)
 						{
