@@ -36,6 +36,26 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Null(host.Current);
 		}
 
+		[Fact]
+		public void TheWaiveChoiceWaitsForAFeeTypeAndThePopupCanBeLeftWithoutOne()
+		{
+			var host = CreateFee();
+			host.Set("ebFeeGroup", "BLDG");
+			host.Set("ebFeeDescription", "Nothing like it");
+			host.Click("OnFeeDescPopup");
+			host.Click("OnFeeDescClose");
+			Assert.Contains("[closed BldgFeeDescPopupApplet]", host.Log);
+
+			host.Set("ebFeeDescription", "");
+			host.Set("ebFeeCode", "BP02");
+			host.Click("OnFeeTextChange");
+			host.Set("ddbWaive", "Waive");
+			host.Click("OnBldgFeeCreate");
+
+			Assert.Contains("ddbWaive is disabled", host.Log);
+			Assert.Equal("Unpaid", Assert.Single(TestData.Rows("Fee", "FeeType", "102"))["Status"]);
+		}
+
 		[Theory]
 		[InlineData("XX", "BP02", "validation ebFeeGroup: Invalid value for Fee Group")]
 		[InlineData("BLDG", "ZZ99", "validation ebFeeDescription: Invalid fee type.")]

@@ -74,5 +74,13 @@ namespace Welririx.CDR.Building
 			}
 			return CloseModalView(true, new object[] { gsFeeDescription });
 		}
+
+		/// <summary>
+		/// Closes the popup without a fee type.
+		/// </summary>
+		public Result OnFeeDescClose()
+		{
+			return CloseModalView(true, new object[] { "Close" });
+		}
 	}
 }

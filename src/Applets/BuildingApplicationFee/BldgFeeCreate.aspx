@@ -6,7 +6,7 @@
 	<wx:EditBox id="ebValueDecVal" runat="server" Bind="Fee.Value" Event="OnValueChange"/>
 	<wx:EditBox id="ebQtyDecVal" runat="server" Bind="Fee.Quantity" Event="OnQtyChange"/>
 	<wx:EditBox id="ebFeeAmount" runat="server" Bind="Fee.TotalAmount"/>
-	<wx:DropDownBox id="ddbWaive" runat="server" Event="OnWaivedDropDownSelectionChanged">
+	<wx:DropDownBox id="ddbWaive" runat="server" Enabled="false" Event="OnWaivedDropDownSelectionChanged">
 		<wx:DropDownItem Value="None" Text="None"/>
 		<wx:DropDownItem Value="Waive" Text="Waive"/>
 		<wx:DropDownItem Value="WaiveHide" Text="Waive and Hide"/>
