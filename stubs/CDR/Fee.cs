@@ -12,7 +12,7 @@ using Welririx.Core.Business;
 
 namespace Welririx.CDR
 {
-	public enum CDRProductFamily { Building, BLDG = Building, ProductFamilyBuilding = Building, CR_PRODUCT_BLDG = Building, DEVREQUEST }
+	public enum CDRProductFamily { Building, BLDG = Building, ProductFamilyBuilding = Building, CR_PRODUCT_BLDG = Building }
 
 	[Flags]
 	public enum APFeeBalanceFlags { Budget = 1, APFB_FEEREL = 2, APFB_REFUNDDISCOUNTAMT = 4 }

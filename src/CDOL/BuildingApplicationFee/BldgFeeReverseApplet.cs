@@ -352,7 +352,7 @@ namespace Welririx.CDR.Building
             if (bldg != null && bldg.Application.ApplicationKey > 1)
             {
                 //Fetch all fee_payment records for this building application.
-                rslt = bldg.Application.GetPaidFeePayments(out dsFeePayments, Welririx.CDR.CDRProductFamily.DEVREQUEST);
+                rslt = bldg.Application.GetPaidFeePayments(out dsFeePayments, Welririx.CDR.CDRProductFamily.Building);
                 if (rslt.IsSuccess)
                     rslt = LoadFeePaymentData(dsFeePayments);
             }
