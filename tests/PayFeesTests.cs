@@ -5,10 +5,10 @@ namespace Welririx.CDR.Building.Tests
 {
 	public class PayFeesTests
 	{
-		/// <summary>Fees 5001 (100.00) and 5002 (50.00) selected, a 20.00 credit, and a payment of the amount added.</summary>
-		private static AppletHost PaymentAdded(string method, string amount)
+		/// <summary>Fees 5001 (100.00) and 5002 (50.00), a deposit, an at-cost fee and an escrow account.</summary>
+		private static TestData Fees(string more = "Overpayment=20.00")
 		{
-			var host = TestData.Application("Overpayment=20.00")
+			return TestData.Application(more)
 				.Row("FeeType", "FeeTypeKey=101; FeeCode=BP01; FeeDescription=Plan Review Fee")
 				.Row("FeeType", "FeeTypeKey=105; FeeCode=DP01; IsDeposit=true")
 				.Row("FeeType", "FeeTypeKey=106; FeeCode=AC01; IsAtCost=true")
@@ -17,12 +17,23 @@ namespace Welririx.CDR.Building.Tests
 				.Row("EscrowAccount", "AccountNumber=E-7001; AccountHolder=3001; AccountBalance=400.00; MinimumAccountBalanceValue=300.00; AccountStatus=Active")
 				.Row("Config", "Name=PayWithEscrowRequiresApproval; Value=true")
 				.Row("Contact", "ContactKey=3002; FirstName=John; LastName=Smith")
-				.Row("Applicant", "ApplicantKey=2002; ApplicationKey=1001; ContactKey=3002")
-				.Host();
+				.Row("Applicant", "ApplicantKey=2002; ApplicationKey=1001; ContactKey=3002");
+		}
+
+		/// <summary>Fees 5001 and 5002 selected, a 20.00 credit, and a payment of the amount added.</summary>
+		private static AppletHost PaymentAdded(string method, string amount)
+		{
+			var host = Fees().Host();
 			host.Open("BldgFeePayApplet", 1001);
 			host.Select("gFeePayGrid", "5001", "5002");
 			host.Click("OnFeeSelect");
 			Assert.Contains("  ebAmountOwed: 130.00", host.Log);
+			AddPayment(host, method, amount);
+			return host;
+		}
+
+		private static void AddPayment(AppletHost host, string method, string amount)
+		{
 			host.Click("OnFeePaymentAddRow");
 			host.Set("ddbPaymentMethod", method);
 			host.Click("OnPaymentMethodSelect");
@@ -30,7 +41,6 @@ namespace Welririx.CDR.Building.Tests
 			if (method == "Escrow")
 				host.Select("gEscrowAccount", "E-7001");
 			host.Click("OnFeePaymentDetailSave");
-			return host;
 		}
 
 		[Fact]
@@ -71,6 +81,41 @@ namespace Welririx.CDR.Building.Tests
 		}
 
 		[Fact]
+		public void ACashPaymentBesideOnlyAnAtCostFeeIsConfirmedAndKeptAsCredit()
+		{
+			var host = Fees().Host();
+			host.Open("BldgFeePayApplet", 1001);
+			host.Select("gAtCostFees", "5008");
+			host.Click("OnAtCostFeeSelect");
+			AddPayment(host, "Cash", "20.00");
+
+			host.Click("ConfirmPayment");
+			Assert.Contains(host.Log, l => l.StartsWith("message: The payments are more than the fees owed"));
+			host.Answer("OK");
+
+			Assert.Equal("20.00", Assert.Single(TestData.Rows("FeePayment", "PaymentMethod", "Cash"))["PaymentAmount"]);
+			Assert.Equal("40.00", TestData.Value("Application", "ApplicationKey", 1001, "Overpayment"));
+			Assert.Equal("Paid", TestData.Value("Fee", "ApplicationFeeKey", 5008, "Status"));
+		}
+
+		[Fact]
+		public void ADiscountFeeNoLongerSelectedPaysNothing()
+		{
+			var host = Fees("").Fee(5011, 101, -10.00M, 0M).Host();
+			host.Open("BldgFeePayApplet", 1001);
+			host.Select("gFeePayGrid", "5001", "5011");
+			host.Click("OnFeeSelect");
+			host.Select("gFeePayGrid", "5001");
+			host.Click("OnFeeSelect");
+
+			host.Click("ConfirmPayment");
+			host.Answer("OK");
+
+			Assert.Contains("message: There are no payments entered", host.Log);
+			Assert.NotNull(host.Current);
+		}
+
+		[Fact]
 		public void AnEscrowPaymentBeyondTheAvailableBalanceNeedsASupervisor()
 		{
 			var host = PaymentAdded("Escrow", "130.00");
@@ -90,6 +135,9 @@ namespace Welririx.CDR.Building.Tests
 
 			Assert.Equal("270.00", TestData.Value("EscrowAccount", "AccountNumber", "E-7001", "AccountBalance"));
 			Assert.Equal("Paid", TestData.Value("Fee", "ApplicationFeeKey", 5001, "Status"));
+			var escrow = Assert.Single(TestData.Rows("FeePayment", "PaymentMethod", "Escrow"));
+			host.Open("BldgFeeConfirmApplet", 1001);
+			Assert.False(TestData.Listed(host, escrow["PaymentKey"]));
 		}
 
 		[Fact]
@@ -104,6 +152,21 @@ namespace Welririx.CDR.Building.Tests
 			host.Answer("OK");
 
 			Assert.Equal("3001", TestData.Rows("FeePayment", "PaymentMethod", "Escrow")[0]["ContactKey"]);
+		}
+
+		[Fact]
+		public void AnEscrowPaymentChangedToCashFreesItsEscrowAccount()
+		{
+			var host = PaymentAdded("Escrow", "50.00");
+			host.Click("OnFeePaymentChangeRow", "2");
+			host.Set("ddbPaymentMethod", "Cash");
+			host.Click("OnPaymentMethodSelect");
+			host.Click("OnFeePaymentDetailSave");
+
+			AddPayment(host, "Escrow", "60.00");
+
+			Assert.DoesNotContain("message: Escrow account already used for payment.", host.Log);
+			Assert.Contains(host.Log, l => l.Contains("| Escrow |") && l.Contains("| 60.00 |"));
 		}
 	}
 }

@@ -185,8 +185,9 @@ namespace Welririx.CDR.Building
 			return Result.Success;
 		}
 
-		/// <summary>Stores the payments, applies the overpayment credit and then the payments to the fees' unpaid balances,
-		/// records what each paid on each fee, and keeps what is left over as overpayment credit.</summary>
+		/// <summary>Stores the payments (an escrow payment is drawn from its account at once, so it awaits no confirmation), applies
+		/// the overpayment credit and then the payments to the fees' unpaid balances, records what each paid on each fee, and keeps
+		/// what is left over as overpayment credit.</summary>
 		public Result ApplyRegularPayments(IApplicant applicant, ComponentList payments, ComponentList fees, ISupervisorApproval approval)
 		{
 			applicant.LoadByKey();
@@ -202,6 +203,7 @@ namespace Welririx.CDR.Building
 				if (payment.PaymentMethod == ApplicationPaymentMethod.Escrow)
 				{
 					Store.Set(row, "EscrowAccountNumber", payment.EscrowAccount.AccountNumber);
+					Store.Set(row, "AmountConfirmed", payment.PaymentAmount);
 					EscrowAccount.Debit(payment.EscrowAccount.AccountNumber, payment.PaymentAmount);
 				}
 				left[payment] = payment.PaymentAmount;

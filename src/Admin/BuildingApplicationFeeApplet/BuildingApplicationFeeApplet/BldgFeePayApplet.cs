@@ -1063,6 +1063,7 @@ namespace Welririx.CDR.Building
 							feePayment.CheckIssuingBank = "";
 							feePayment.CheckNumber = "";
 							feePayment.CheckwriterID = "";
+							feePayment.EscrowAccount.AccountNumber = "";
 							break;
 						case ApplicationPaymentMethod.Check:
 							feePayment.CardAuthorization = "";
@@ -1390,7 +1391,7 @@ namespace Welririx.CDR.Building
 
 				if(m_AllPaymentList.Count > 0 || pOverpayment != new decimal(0.0) || bDiscount == true)
 				{
-					if(m_AllSelectedFeesList.Count > 0)
+					if(m_AllSelectedFeesList.Count > 0 || m_AllPaymentList.Count > 0)
 					{
 						result = objBuildingApplication.ApplyRegularPayments(objApplicant, m_AllPaymentList, m_AllSelectedFeesList, objSuper);	
 					}
@@ -1435,7 +1436,7 @@ namespace Welririx.CDR.Building
 						pTempVar = (decimal) GetStateValue(m_BalanceAmt);
 
 						//Balance==0 And Fees Exist
-						if((pTempVar == new decimal(0.0) && m_TotalSelectedFees != new decimal(0.0)) || (m_TotalSelectedAtCostFees != new decimal(0.0) && objBuildingApplication.Application.TotalDeposits > new decimal(0.0)))
+						if(pTempVar == new decimal(0.0) && (m_TotalSelectedFees != new decimal(0.0) || (m_TotalSelectedAtCostFees != new decimal(0.0) && objBuildingApplication.Application.TotalDeposits > new decimal(0.0))))
 						{
 							if(!CheckEscrowPaymentApproval())
 							{
@@ -1964,6 +1965,7 @@ namespace Welririx.CDR.Building
 						this.m_AllSelectedFeesList.Clear();
 						this.m_AllSrcBudgetFeesList.Clear();
 						this.m_TotalSelectedFees = 0.0M;
+						this.SaveStateValue(m_DiscountCheck, false);
 
 						if(gsFeePayGrid.SelectedRows.Count > 0)
 						{
@@ -2013,6 +2015,7 @@ namespace Welririx.CDR.Building
 				this.m_AllSelectedFeesList.Clear();
 				this.m_AllSrcBudgetFeesList.Clear();
 				this.m_TotalSelectedFees = 0.0M;
+				this.SaveStateValue(m_DiscountCheck, false);
 
 
 				if (gsFeePayGrid.SelectedRows.Count > 0)
