@@ -25,7 +25,7 @@ namespace Welririx.CDR.Building.Tests
 			host.Click("EnableEditableFields");
 			host.Set("ebQtyDecVal", "3");
 			host.Click("OnQtyChange");
-			Assert.Contains("  ebFeeAmount: 255.00", host.Log);
+			Assert.Contains("  ebFeeAmount (disabled): 255.00", host.Log);
 			host.Set("ebAdjustmentReason", "Third inspection booked");
 			host.Click("OnSave");
 
@@ -63,6 +63,7 @@ namespace Welririx.CDR.Building.Tests
 			host.Open("BldgAdjustFeeApplet", 5006, 1001);
 
 			host.Set("ebComments", "Minimum charge of the surcharge");
+			host.Set("ebFeeAmount", "1.00");
 			host.Click("OnSave");
 
 			Assert.Equal("50.00", TestData.Value("Fee", "ApplicationFeeKey", 5006, "TotalCharged"));

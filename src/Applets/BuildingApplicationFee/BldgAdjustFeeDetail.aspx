@@ -4,7 +4,7 @@
 	<wx:CheckBox id="cbAjustFee" runat="server" Event="EnableEditableFields"/>
 	<wx:EditBox id="ebQtyDecVal" runat="server" Bind="Fee.Quantity" Event="OnQtyChange"/>
 	<wx:EditBox id="ebValueDecVal" runat="server" Bind="Fee.Value" Event="OnValueChange"/>
-	<wx:EditBox id="ebFeeAmount" runat="server" Bind="Fee.TotalAmount"/>
+	<wx:EditBox id="ebFeeAmount" runat="server" Bind="Fee.TotalAmount" Enabled="false"/>
 	<wx:DropDownBox id="ddbWaive" runat="server" Event="OnWaivedDropDownSelectionChanged">
 		<wx:DropDownItem Value="None" Text="None"/>
 		<wx:DropDownItem Value="Waive" Text="Waive"/>
