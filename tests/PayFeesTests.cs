@@ -154,19 +154,48 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal("3001", TestData.Rows("FeePayment", "PaymentMethod", "Escrow")[0]["ContactKey"]);
 		}
 
-		[Fact]
-		public void AnEscrowPaymentChangedToCashFreesItsEscrowAccount()
+		[Theory]
+		[InlineData("Cash")]
+		[InlineData("Miscellaneous")]
+		public void AnEscrowAccountServesOnePaymentWhetherAddedOrEdited(string method)
 		{
 			var host = PaymentAdded("Escrow", "50.00");
 			host.Click("OnFeePaymentChangeRow", "2");
-			host.Set("ddbPaymentMethod", "Cash");
+			host.Set("ddbPaymentMethod", method);
 			host.Click("OnPaymentMethodSelect");
 			host.Click("OnFeePaymentDetailSave");
 
 			AddPayment(host, "Escrow", "60.00");
-
 			Assert.DoesNotContain("message: Escrow account already used for payment.", host.Log);
 			Assert.Contains(host.Log, l => l.Contains("| Escrow |") && l.Contains("| 60.00 |"));
+
+			host.Click("OnFeePaymentChangeRow", "2");
+			host.Set("ddbPaymentMethod", "Escrow");
+			host.Click("OnPaymentMethodSelect");
+			host.Select("gEscrowAccount", "E-7001");
+			host.Click("OnFeePaymentDetailSave");
+			Assert.Contains("message: Escrow account already used for payment.", host.Log);
+		}
+
+		[Fact]
+		public void AMistypedPaymentAmountKeepsTheDetailPageOpen()
+		{
+			var host = PaymentAdded("Check", "1OO.00");
+
+			Assert.DoesNotContain("[closed BldgFeePaymentDetail.aspx]", host.Log);
+			Assert.Empty(TestData.Rows("FeePayment", "PaymentMethod", "Check"));
+		}
+
+		[Fact]
+		public void AnApplicantChosenAfterTheSelectionWasClearedIsStillAChange()
+		{
+			var host = PaymentAdded("Escrow", "100.00");
+			host.Select("gApplicants");
+			host.Click("OngApplicantsSelect");
+			host.Select("gApplicants", "2002");
+			host.Click("OngApplicantsSelect");
+
+			Assert.Contains(host.Log, l => l.StartsWith("message: Applicant has changed"));
 		}
 	}
 }

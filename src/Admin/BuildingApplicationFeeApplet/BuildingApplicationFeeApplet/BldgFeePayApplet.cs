@@ -748,7 +748,7 @@ namespace Welririx.CDR.Building
 
 							//validate if escrow account is being used by other payment(s)				
 							ComponentList allPayments = (ComponentList) GetStateValue(m_AllPayments);						
-							if (GetStateValue(m_Action).ToString() != "EditPayment" && null != allPayments)
+							if (null != allPayments)
 							{
 								if(allPayments.Count > 0)
 								{												
@@ -761,7 +761,7 @@ namespace Welririx.CDR.Building
 											pay = (IFeePayment)de.Value; 
 											if (null != pay)
 											{  
-												if ((pay.EscrowAccount.AccountNumber == GetStateValue(m_EscrowAccountID).ToString()))
+												if (pay.PaymentKey != feePayment.PaymentKey && (pay.EscrowAccount.AccountNumber == GetStateValue(m_EscrowAccountID).ToString()))
 												{							
 													OpenMessageBox("Escrow account already used for payment.");
 													return result; 
@@ -1024,7 +1024,7 @@ namespace Welririx.CDR.Building
 		{
 			Result result = Result.Success;
 			result = result + GetSelectedEscrowAccount();					
-			if (!result.IsNoDataFound)
+			if (!result.IsNoDataFound && ValidatePageControls())
 			{
 				result = result + CloseModalView("OnPaymentSave");
 			}
@@ -1053,6 +1053,7 @@ namespace Welririx.CDR.Building
 					switch(feePayment.PaymentMethod)
 					{
 						case ApplicationPaymentMethod.Cash: 
+						case ApplicationPaymentMethod.Miscellaneous:
 							feePayment.CardAuthorization = "";
 							feePayment.CardBank = "";
 							feePayment.CardExpirationDate = nullDate;
@@ -1688,7 +1689,8 @@ namespace Welririx.CDR.Building
 									int nContactKey = int.Parse(aCell.Value.ToString());
 									if ((int)GetStateValue(m_ContactKey) != nContactKey)
 									{
-										SaveStateValue(m_ContactKey_old, GetStateValue(m_ContactKey));
+										if ((int)GetStateValue(m_ContactKey) > 1)
+											SaveStateValue(m_ContactKey_old, GetStateValue(m_ContactKey));
 										SaveStateValue(m_ContactKey, nContactKey);                        
 									}
 								}
@@ -1697,7 +1699,8 @@ namespace Welririx.CDR.Building
 									int nApplicantKey = int.Parse(aCell.Value.ToString());
 									if ((int)GetStateValue(m_ContactKey) != nApplicantKey)
 									{
-										SaveStateValue(m_ApplicantKey_old, GetStateValue(m_ApplicantKey));
+										if ((int)GetStateValue(m_ApplicantKey) > 1)
+											SaveStateValue(m_ApplicantKey_old, GetStateValue(m_ApplicantKey));
 										SaveStateValue(m_ApplicantKey, nApplicantKey);
 									}
 								}
@@ -1708,6 +1711,12 @@ namespace Welririx.CDR.Building
 				else
 				{
   					OpenMessageBox("Select an applicant.");
+					// the applicant selected before stays the old one until another is selected
+					if ((int)GetStateValue(m_ApplicantKey) > 1)
+					{
+						SaveStateValue(m_ContactKey_old, GetStateValue(m_ContactKey));
+						SaveStateValue(m_ApplicantKey_old, GetStateValue(m_ApplicantKey));
+					}
 					SaveStateValue(m_ContactKey, 1);
 					SaveStateValue(m_ApplicantKey, 1);
 					result = Result.NoDataFound;
