@@ -145,10 +145,10 @@ namespace Welririx.CDR.Building
 				
 				if (null == CompList.GetByID(m_APPL))
 				{
-					IApplicant val = (IApplicant)ServerApplication.NewComponent("Welririx.CDR.Building.Applicant", null, CurrentUser);
-					if(null != val)
+					IApplicant applicant = (IApplicant)ServerApplication.NewComponent("Welririx.CDR.Building.Applicant", null, CurrentUser);
+					if(null != applicant)
 					{
-						CompList.Add(val, m_APPL);
+						CompList.Add(applicant, m_APPL);
 					}
 				}
 
@@ -163,10 +163,10 @@ namespace Welririx.CDR.Building
 
 				if (null == CompList.GetByID(m_FEE))
 				{
-					IFee val = (IFee)ServerApplication.NewComponent("Welririx.CDR.Fee", null, CurrentUser);
-					if(null != val)
+					IFee fee = (IFee)ServerApplication.NewComponent("Welririx.CDR.Fee", null, CurrentUser);
+					if(null != fee)
 					{
-						CompList.Add(val,m_FEE);
+						CompList.Add(fee,m_FEE);
 					}
 				}
 
