@@ -274,8 +274,7 @@ namespace Welririx.CDR.Building
 								feePayment.PaymentAmount = (decimal) GetStateValue(m_BalanceAmt);  
 							}
 						
-							DateTime appSubmit = feePayment.PaymentDateTime;
-							if(appSubmit.Year <= 1) // = default date
+							if(feePayment.PaymentDateTime.Year <= 1) // = default date
 							{
 								feePayment.PaymentDateTime = ServerApplication.GetDateNow();
 							}
