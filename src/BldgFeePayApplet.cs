@@ -620,14 +620,12 @@ namespace Welririx.CDR.Building
 				SaveStateValue(m_Action,"EditPayment");
 				if (!CurrentUser.HasPurchasedServerLicense("CDR Billing"))
 				{
-					string strPageName = "/BldgFeePaymentDetail.aspx";
-					OpenModalWindow(PagePath + strPageName,600,396,"Edit Fee Payment");
+					OpenModalWindow(PagePath + "/BldgFeePaymentDetail.aspx",600,396,"Edit Fee Payment");
 					AddCurrentPage("BldgFeePaymentDetail.aspx");
 				}
 				else
 				{
-					string strPageName = "/BldgFeePaymentDetailBilling.aspx";
-					OpenModalWindow(PagePath + strPageName,600,396,"Edit Fee Payment");
+					OpenModalWindow(PagePath + "/BldgFeePaymentDetailBilling.aspx",600,396,"Edit Fee Payment");
 					AddCurrentPage("BldgFeePaymentDetailBilling.aspx");
 				}
 			}
