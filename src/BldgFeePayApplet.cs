@@ -1416,7 +1416,7 @@ namespace Welririx.CDR.Building
 		public Result ConfirmPayment()
 		{
 			Result result = Result.Success;
-			decimal pTempVar = 0.0M;
+			decimal pBalance = 0.0M;
 			IBuildingApplication objBuildingApplication = (IBuildingApplication) CompList.GetByID(m_APBLDG);
 
 			//Not Pay When No Fees and No At cost Fees
@@ -1431,10 +1431,10 @@ namespace Welririx.CDR.Building
 					}
 					else if (!CheckEscrowOverpayment())
 					{
-						pTempVar = (decimal) GetStateValue(m_BalanceAmt);
+						pBalance = (decimal) GetStateValue(m_BalanceAmt);
 
 						//Balance==0 And Fees Exist
-						if(pTempVar == new decimal(0.0) && (m_TotalSelectedFees != new decimal(0.0) || (m_TotalSelectedAtCostFees != new decimal(0.0) && objBuildingApplication.Application.TotalDeposits > new decimal(0.0))))
+						if(pBalance == new decimal(0.0) && (m_TotalSelectedFees != new decimal(0.0) || (m_TotalSelectedAtCostFees != new decimal(0.0) && objBuildingApplication.Application.TotalDeposits > new decimal(0.0))))
 						{
 							if(!CheckEscrowPaymentApproval())
 							{
@@ -1454,11 +1454,11 @@ namespace Welririx.CDR.Building
 							string strMessage = null;
 							if(null != ServerApplication.Strings)
 							{
-								if (pTempVar < new decimal(0.0))
+								if (pBalance < new decimal(0.0))
 								{
 									result = ServerApplication.Strings.LoadLocalString(ref strMessage, this, "PayConfirmOver");
 								}
-								else if (pTempVar > 0.005M)
+								else if (pBalance > 0.005M)
 								{
 									result = ServerApplication.Strings.LoadLocalString(ref strMessage, this, "PayConfirmUnder");
 								}
