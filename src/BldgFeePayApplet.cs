@@ -2069,7 +2069,7 @@ namespace Welririx.CDR.Building
 		private Result FillFeeInfoFromGridRow(GridState.GridRow aRow, IFee objFee, int selectedFeeBillingAccountKey)
 		{
 			Result result = Result.Success;
-			string strMessage = "";
+			string strCellValue = "";
 			if (null != objFee)
 			{
 				foreach(GridState.GridCell aCell in aRow.Cells)
@@ -2085,13 +2085,13 @@ namespace Welririx.CDR.Building
 						{ }
 						else if (aCell.Column.Bind.CompareTo("Fee.FeeStatus")==0)
 						{  
-							strMessage = "";
-							strMessage = aCell.Value.ToString();
-							if (strMessage[0] == 'U')  //Unpaid 
+							strCellValue = "";
+							strCellValue = aCell.Value.ToString();
+							if (strCellValue[0] == 'U')  //Unpaid 
 							{    
 								objFee.FeeStatus = FeeStatus.Unpaid;
 							}
-							else if (strMessage[0] == 'I')   //Issued
+							else if (strCellValue[0] == 'I')   //Issued
 							{    
 								objFee.FeeStatus = FeeStatus.Issued;
 							}
@@ -2102,7 +2102,7 @@ namespace Welririx.CDR.Building
 						}
 						else if (aCell.Column.Bind.CompareTo("Fee.FeeType")==0) 
 						{ 
-							strMessage = aCell.Value.ToString();
+							strCellValue = aCell.Value.ToString();
 							objFee.FeeType = int.Parse(aCell.Value.ToString());   
 						}
 
@@ -2584,7 +2584,7 @@ namespace Welririx.CDR.Building
 		private Result GetSelectedAtCostFees()
 		{
 			Result result = Result.Success;
-			string pomTemp = "";
+			string strCellValue = "";
 			string control = "gAtCostFees";
 			if(null != control)
 			{
@@ -2614,13 +2614,13 @@ namespace Welririx.CDR.Building
 										{ }
 										else if (aCell.Column.Bind.CompareTo("Fee.FeeStatus")==0)
 										{  
-											pomTemp = "";
-											pomTemp = aCell.Value.ToString();
-											if (pomTemp[0] == 'U')
+											strCellValue = "";
+											strCellValue = aCell.Value.ToString();
+											if (strCellValue[0] == 'U')
 											{    
 												newAppFee.FeeStatus = FeeStatus.Unpaid;
 											}
-											else if (pomTemp[0] == 'I')
+											else if (strCellValue[0] == 'I')
 											{    
 												newAppFee.FeeStatus = FeeStatus.Issued;
 											}
@@ -2631,7 +2631,7 @@ namespace Welririx.CDR.Building
 										}
 										else if (aCell.Column.Bind.CompareTo("Fee.FeeType")==0) 
 										{ 
-											pomTemp = aCell.Value.ToString();
+											strCellValue = aCell.Value.ToString();
 											newAppFee.FeeType = int.Parse(aCell.Value.ToString());                 
 										}										
 									}
