@@ -2199,9 +2199,7 @@ namespace Welririx.CDR.Building
 								paymentDescription += feepayment.EscrowAccount.AccountNumber.ToString();
 							}
 
-							string tmpPaymentMethod = "";
-							tmpPaymentMethod = feepayment.PaymentMethod.ToString();
-							FillPaymentData(tmpPaymentMethod, feepayment.PaymentAmount, feepayment.PaymentKey, paymentDescription, feepayment.PaymentDateTime, dtPaymentData);
+							FillPaymentData(feepayment.PaymentMethod.ToString(), feepayment.PaymentAmount, feepayment.PaymentKey, paymentDescription, feepayment.PaymentDateTime, dtPaymentData);
 						}//if
 					}
 				}//foreach
@@ -2259,9 +2257,7 @@ namespace Welririx.CDR.Building
 								paymentDescription += objPayment.EscrowAccount.AccountNumber.ToString();
 							}
 
-							string tmpPaymentMethod = "";
-							tmpPaymentMethod = objPayment.Method;
-							FillPaymentData(tmpPaymentMethod, objPayment.Amount, objPayment.PaymentKey, paymentDescription, objPayment.ReceivedDateTime, dtPaymentData);
+							FillPaymentData(objPayment.Method, objPayment.Amount, objPayment.PaymentKey, paymentDescription, objPayment.ReceivedDateTime, dtPaymentData);
 						}//if
 					}
 				}//foreach
