@@ -520,7 +520,7 @@ namespace Welririx.CDR.Building
 			{
 				int nApplicantKey = (int) GetStateValue(m_ApplicantKey);				
 				DBOperativeCollection operativeList = new DBOperativeCollection();
-				DBOperativeCollection operativeList2 = new DBOperativeCollection();
+				DBOperativeCollection holderOperativeList = new DBOperativeCollection();
 				if(nApplicantKey != 1)
 				{
 					IApplicant objComponentApplicant = ServerApplication.NewComponent("Welririx.CDR.Building.Applicant", null, CurrentUser) as IApplicant;
@@ -531,7 +531,7 @@ namespace Welririx.CDR.Building
 						if(result.IsSuccess)
 						{   
 							operativeList.Add(new IDOperativeByCommonID("Resources", "EscrowAccount"));
-							operativeList2.Add(new IDOperativeByCommonID("Resources", "EscrowAccount.AccountHolder", ComparisonOperator.Equal, objComponentApplicant.Contact.ContactKey));
+							holderOperativeList.Add(new IDOperativeByCommonID("Resources", "EscrowAccount.AccountHolder", ComparisonOperator.Equal, objComponentApplicant.Contact.ContactKey));
 						}
 					}
 				}
@@ -551,7 +551,7 @@ namespace Welririx.CDR.Building
 								IEscrowAccountCollection accountCol = (IEscrowAccountCollection)CompList.GetByID(m_EscrowAccountCollection);
 								if(null != accountCol)
 								{
-									result = accountCol.Load(operativeList,operativeList2);
+									result = accountCol.Load(operativeList,holderOperativeList);
 									if(result.IsSuccess && accountCol.Count > 0)
 									{
 										feepayment.PaymentMethod = ApplicationPaymentMethod.Escrow;
@@ -587,7 +587,7 @@ namespace Welririx.CDR.Building
 								IEscrowAccountCollection accountCol = (IEscrowAccountCollection)CompList.GetByID(m_EscrowAccountCollection);
 								if(null != accountCol)
 								{
-									result = accountCol.Load(operativeList,operativeList2);
+									result = accountCol.Load(operativeList,holderOperativeList);
 									if(result.IsSuccess && accountCol.Count > 0)
 									{
 										billingPayment.Method = "ESCROW";
