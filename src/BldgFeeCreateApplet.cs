@@ -429,7 +429,7 @@ namespace Welririx.CDR.Building
 								}
 								else if (cell.Column.Bind.CompareTo("FeeType.FeeLibraryType.FeeGroup") == 0)
 								{
-									string strFeeGroup = (string)cell.Value.ToString();
+									string strFeeGroup = cell.Value.ToString();
 									if (strFeeGroup != null)
 									{
 										string feeGroupID = (string)GetStateValue("FeeGroupID"); //$NON-NLS-1
@@ -439,13 +439,13 @@ namespace Welririx.CDR.Building
 								}
 								else if (cell.Column.Bind.CompareTo("FeeType.FeeLibraryType.FeeDescription") == 0)
 								{
-									string strFeeDescription = (string)cell.Value.ToString();
+									string strFeeDescription = cell.Value.ToString();
 									if (strFeeDescription != null)
 										SetControlValue("ebFeeDescription", strFeeDescription); //$NON-NLS-1$
 								}
 								else if (cell.Column.Bind.CompareTo("FeeType.FeeLibraryType.FeeCode") == 0)
 								{
-									string strFeeCode = (string)cell.Value.ToString();
+									string strFeeCode = cell.Value.ToString();
 									if (strFeeCode != null)
 										SetControlValue("ebFeeCode", strFeeCode); //$NON-NLS-1$
 								}
