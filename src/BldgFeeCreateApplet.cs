@@ -320,11 +320,11 @@ namespace Welririx.CDR.Building
 			Result result = Result.Success;
 			if (ValidatePageControls())
 			{
-				bool flag = false;
+				bool commentsTooLong = false;
 				if (((string)GetControlValue("hcComments")).Length > 300) //$NON-NLS-2$
 				{
 					result += Page.AddCommand(new CmdSetPageLevelMsg("", "Comments exceed max length of 300", false));
-					flag = true;
+					commentsTooLong = true;
 				}
                 
 				IBuildingApplication bldgApp = (IBuildingApplication)CompList.GetByID(m_Bldg);
@@ -333,7 +333,7 @@ namespace Welririx.CDR.Building
 				string feeGroup = (string)(GetControlValue("ebFeeGroup")); //$NON-NLS-2
 				string feeCode = (string)GetControlValue("ebFeeCode"); //$NON-NLS-2			  
 
-				if (bldgApp != null && fee != null && !flag)
+				if (bldgApp != null && fee != null && !commentsTooLong)
 				{
 					// Get & Setting IsWaived, IsHiddenInApplication and FeeStatus legacy / backward compatible properties based on "Waive Fees" selection
 					result += OnWaivedDropDownSelectionChanged();
