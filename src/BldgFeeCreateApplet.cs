@@ -473,14 +473,14 @@ namespace Welririx.CDR.Building
 				if (gridState != null)
 				{
 					// get the selected row
-					string str = "";
-					str = (gridState.SelectedKey).ToString();
+					string feeGroupCode = "";
+					feeGroupCode = (gridState.SelectedKey).ToString();
 
 					// set the value back in the origin source id control
-					if (str != null)
+					if (feeGroupCode != null)
 					{    
 						string controlId = (string)VContext.Session[this.SessionPopupSource];
-						SetControlValue(controlId, str);
+						SetControlValue(controlId, feeGroupCode);
 					}
 				}
 			}
