@@ -133,11 +133,11 @@ namespace Welririx.CDR.Building
 		{
 			Result rslt = Result.Success;
 				
-			string sGroupId = "gDepositAccts";
+			string sGridId = "gDepositAccts";
 
-			if (null != sGroupId)
+			if (null != sGridId)
 			{
-				GridState feeGrid = GetControlValue(sGroupId) as GridState;
+				GridState feeGrid = GetControlValue(sGridId) as GridState;
 
 				if (null != feeGrid)
 				{
