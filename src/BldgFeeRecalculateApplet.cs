@@ -208,13 +208,13 @@ public class BldgFeeRecalculateApplet : ChildVisualApplet
 	{
 		Result res = Result.Success;
 		String gridname = "gFeeRecalcGrid";
-		Grid payGrid = (Grid)FindControl(gridname);
-		if (payGrid != null)
+		Grid feeGrid = (Grid)FindControl(gridname);
+		if (feeGrid != null)
 		{
 			if (dsFeeData.Tables.Count > 0)
 			{
 				DataTable dt = dsFeeData.Tables[0];
-				payGrid.AddData(dt);
+				feeGrid.AddData(dt);
 			}
 		}
 		else
