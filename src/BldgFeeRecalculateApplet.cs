@@ -213,8 +213,7 @@ public class BldgFeeRecalculateApplet : ChildVisualApplet
 		{
 			if (dsFeeData.Tables.Count > 0)
 			{
-				DataTable dt = dsFeeData.Tables[0];
-				feeGrid.AddData(dt);
+				feeGrid.AddData(dsFeeData.Tables[0]);
 			}
 		}
 		else
@@ -224,8 +223,7 @@ public class BldgFeeRecalculateApplet : ChildVisualApplet
 			{
 				if (dsFeeData.Tables.Count > 0)
 				{
-					DataTable dt = dsFeeData.Tables[0];
-					gState.AddData(dt);
+					gState.AddData(dsFeeData.Tables[0]);
 				}
 			}
 
