@@ -347,11 +347,11 @@ namespace Welririx.CDR.Building
 		{
 			Result rslt = Result.Success;
 				
-			string sGroupId = "gFeeConfirmGrid";
+			string sGridId = "gFeeConfirmGrid";
 
-			if (null != sGroupId)
+			if (null != sGridId)
 			{
-				GridState feeGrid = GetControlValue(sGroupId) as GridState;
+				GridState feeGrid = GetControlValue(sGridId) as GridState;
 
 				if (null != feeGrid)
 				{
@@ -387,8 +387,8 @@ namespace Welririx.CDR.Building
 		{
 			Result rslt = Result.Success;
 			
-			string sGroupId = "gFeeConfirmGrid";
-			Grid grFeePayment = (Grid)FindControl(sGroupId);
+			string sGridId = "gFeeConfirmGrid";
+			Grid grFeePayment = (Grid)FindControl(sGridId);
 			if(grFeePayment!=null)
 			{				
 				if(dsFeePaymentData.Tables.Count > 0)
@@ -400,7 +400,7 @@ namespace Welririx.CDR.Building
 			}
 			else
 			{
-				GridState grStateGrid = (GridState)GetControlValue(sGroupId);
+				GridState grStateGrid = (GridState)GetControlValue(sGridId);
 				if(grStateGrid != null)
 				{
 					if(dsFeePaymentData.Tables.Count > 0)
@@ -586,8 +586,8 @@ namespace Welririx.CDR.Building
 		{
 			Result rslt = Result.Success;
 
-			string	sGroupId = "gFeesPaid";
-			if(sGroupId != null)
+			string	sGridId = "gFeesPaid";
+			if(sGridId != null)
 			{
 				DataSet	dsFeesPaid;
 				IFeePayment feePayComp = (IFeePayment) CompList.GetByID(m_FeePayment);
@@ -595,7 +595,7 @@ namespace Welririx.CDR.Building
 				{
 					feePayComp.GetFeesPaidByPaymentKey(out dsFeesPaid);
 
-					GridState grStateGrid = (GridState)GetControlValue(sGroupId);
+					GridState grStateGrid = (GridState)GetControlValue(sGridId);
 
 					if( dsFeesPaid.Tables.Count>0)
 					{
@@ -643,7 +643,7 @@ namespace Welririx.CDR.Building
 							Grid	grFeesGrid;
 							if(grStateGrid == null)
 							{
-								grFeesGrid = (Grid)FindControl(sGroupId);
+								grFeesGrid = (Grid)FindControl(sGridId);
 								
 								if(grFeesGrid!=null)
 								{
