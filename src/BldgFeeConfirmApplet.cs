@@ -30,8 +30,7 @@ namespace Welririx.CDR.Building
 			
 		protected override Result RetrieveStateSettings()
 		{
-			Result res = base.RetrieveStateSettings();
-			return res;
+			return base.RetrieveStateSettings();
 		}
 		
 		protected override void SaveStateSettings(bool final)
@@ -374,7 +373,7 @@ namespace Welririx.CDR.Building
 					else
 					{
 						OpenMessageBox("There is no selected payment");
-						SaveStateValue(m_PaymentKey,(int)1);
+						SaveStateValue(m_PaymentKey,1);
 						rslt = Result.NoDataFound;
 					}
 				}
