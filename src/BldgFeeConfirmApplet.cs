@@ -479,8 +479,7 @@ namespace Welririx.CDR.Building
 							decimal dmConfirmAmt = ((IFeePaymentBase)feePayComp).PaymentAmount - ((IFeePaymentBase)feePayComp).AmountConfirmed;
 							if(dmConfirmAmt != 0.00M)
 							{
-								string	sConfirmAmt = "ebConfirmAmt";
-								EditBox ebConfirmAmt = (EditBox)FindControl(sConfirmAmt);
+								EditBox ebConfirmAmt = (EditBox)FindControl("ebConfirmAmt");
 								if(ebConfirmAmt!=null)
 								{
 									ebConfirmAmt.Text = dmConfirmAmt.ToString();
