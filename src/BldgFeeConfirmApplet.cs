@@ -490,7 +490,7 @@ namespace Welririx.CDR.Building
 						}
 						else
 						{	// Receipt
-							string sLastName = "";
+							string sCustomer = "";
 							string sAddr = "";
 
 							if(((IFeePaymentBase)feePayComp).PaymentMethod == ApplicationPaymentMethod.Cash)
@@ -522,13 +522,13 @@ namespace Welririx.CDR.Building
 
 								if(rslt.IsSuccess)
 								{
-									sLastName = ((IContactIdentityBase)feePayComp.Contact.Identity).FirstName.ToString();
-									sLastName = sLastName +" ";
+									sCustomer = ((IContactIdentityBase)feePayComp.Contact.Identity).FirstName.ToString();
+									sCustomer = sCustomer +" ";
 									if( ((IContactIdentityBase)feePayComp.Contact.Identity).MiddleName.Length > 0)
 									{
-										sLastName = sLastName + ((IContactIdentityBase)feePayComp.Contact.Identity).MiddleName.ToString() + ". ";
+										sCustomer = sCustomer + ((IContactIdentityBase)feePayComp.Contact.Identity).MiddleName.ToString() + ". ";
 									}
-									sLastName += ((IContactIdentityBase)feePayComp.Contact.Identity).LastName.ToString();
+									sCustomer += ((IContactIdentityBase)feePayComp.Contact.Identity).LastName.ToString();
 									sAddr += ((IContactBase)feePayComp.Contact).AddressLine1.ToString();
 									if(((IContactBase)feePayComp.Contact).AddressLine1.Length > 0)
 									{
@@ -561,8 +561,8 @@ namespace Welririx.CDR.Building
 							Label lbCustomer = (Label)FindControl("lbCustomer");
 							if(null != lbCustomer)
 							{
-								if( sLastName.Length > 0)
-									lbCustomer.Text = sLastName+ "\n" ;
+								if( sCustomer.Length > 0)
+									lbCustomer.Text = sCustomer+ "\n" ;
 							}
 
 							Label lbAddr = (Label)FindControl("lbAddr");
