@@ -33,8 +33,7 @@ namespace Welririx.CDR.Building
 
 		protected override Core.Result RetrieveStateSettings()
 		{
-			Result res = base.RetrieveStateSettings();
-			return res;
+			return base.RetrieveStateSettings();
 		}
 
 		protected override  void SaveStateSettings(bool final)
