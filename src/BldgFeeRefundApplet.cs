@@ -186,21 +186,21 @@ namespace Welririx.CDR.Building
 
 		private void AddCurrentPage(string sCurrentPageUrl)
 		{
-			Stack m_currPageCol = (Stack)GetStateValue(m_PageNav);
-			if (m_currPageCol != null)
+			Stack stckPageNav = (Stack)GetStateValue(m_PageNav);
+			if (stckPageNav != null)
 			{		
-				m_currPageCol.Push(sCurrentPageUrl);	
+				stckPageNav.Push(sCurrentPageUrl);	
 			}
 		}
 
 		private string GetPreviousPage()
 		{
 			string sPreviousPageUrl = "";
-			Stack m_currPageCol = (Stack)GetStateValue(m_PageNav);
-			if (m_currPageCol != null)
+			Stack stckPageNav = (Stack)GetStateValue(m_PageNav);
+			if (stckPageNav != null)
 			{	
-				m_currPageCol.Pop();
-				sPreviousPageUrl = (string)m_currPageCol.Peek();
+				stckPageNav.Pop();
+				sPreviousPageUrl = (string)stckPageNav.Peek();
 			}
 			return sPreviousPageUrl;
 		}
@@ -208,10 +208,10 @@ namespace Welririx.CDR.Building
 		private string GetCurrentPage()
 		{
 			string sCurrentPageUrl = "";
-			Stack m_currPageCol = (Stack)GetStateValue(m_PageNav);
-			if (m_currPageCol != null)
+			Stack stckPageNav = (Stack)GetStateValue(m_PageNav);
+			if (stckPageNav != null)
 			{				
-				sCurrentPageUrl = (string)m_currPageCol.Peek();
+				sCurrentPageUrl = (string)stckPageNav.Peek();
 			}
 			return sCurrentPageUrl;
 		}
