@@ -579,8 +579,7 @@ namespace Welririx.CDR.Building
 			{
 				if (dsFeeData.Tables.Count > 0)
 				{
-					DataTable dt = dsFeeData.Tables[0];
-					grd.AddData(dt);
+					grd.AddData(dsFeeData.Tables[0]);
 				}				
 			}
 			else
@@ -591,8 +590,7 @@ namespace Welririx.CDR.Building
 				{
 					if (dsFeeData.Tables.Count > 0)
 					{
-						DataTable dt = dsFeeData.Tables[0];
-						grdState.AddData(dt);					
+						grdState.AddData(dsFeeData.Tables[0]);					
 					}
 				}
 			}
