@@ -81,8 +81,7 @@ namespace Welririx.CDR.Building
         }
 		protected override Result RetrieveStateSettings()
 		{
-			Result result = base.RetrieveStateSettings();
-			return result;
+			return base.RetrieveStateSettings();
 		}
 		protected override void SaveStateSettings(bool final)
 		{
