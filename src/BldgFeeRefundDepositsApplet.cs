@@ -290,8 +290,8 @@ namespace Welririx.CDR.Building
                 RefundAmount = decimal.Parse(cell.Value.ToString());
 
                 // Get the account balance amount
-                GridState.GridCell cell1 = (GridState.GridCell)row.Cells["gcAmount"];
-                AccountBalanceAmount = decimal.Parse(cell1.Value.ToString());
+                GridState.GridCell balanceCell = (GridState.GridCell)row.Cells["gcAmount"];
+                AccountBalanceAmount = decimal.Parse(balanceCell.Value.ToString());
 
                 // Test the amount
                 if (RefundAmount > AccountBalanceAmount)
