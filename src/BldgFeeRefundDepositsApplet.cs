@@ -297,8 +297,7 @@ namespace Welririx.CDR.Building
                 if (RefundAmount > AccountBalanceAmount)
                 {
                     // The refund amount exceeds the account balance
-                    string sField = "gDepositAccts!gcRefundAmt";
-                    result = SetValidationMessage(sField, "Invalid Amount");
+                    result = SetValidationMessage("gDepositAccts!gcRefundAmt", "Invalid Amount");
                 }
                 else if (RefundAmount > NullDefault.DecimalDefault)
                 {
