@@ -761,13 +761,13 @@ namespace Welririx.CDR.Building
             int width
             )
         {
-            HtmlControls.HtmlGenericControl mHLine = new HtmlControls.HtmlGenericControl("hr");
-            mHLine.Style["TOP"] = topOffset.ToString() + "px";
-            mHLine.Style["LEFT"] = leftOffset.ToString() + "px";
-            mHLine.Style["POSITION"] = "absolute";
-            mHLine.Attributes["width"] = width.ToString() + "px";
-            mHLine.Attributes["SIZE"] = "1";
-            return mHLine;
+            HtmlControls.HtmlGenericControl hrLine = new HtmlControls.HtmlGenericControl("hr");
+            hrLine.Style["TOP"] = topOffset.ToString() + "px";
+            hrLine.Style["LEFT"] = leftOffset.ToString() + "px";
+            hrLine.Style["POSITION"] = "absolute";
+            hrLine.Attributes["width"] = width.ToString() + "px";
+            hrLine.Attributes["SIZE"] = "1";
+            return hrLine;
         }
 
     }
