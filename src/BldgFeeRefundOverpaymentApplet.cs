@@ -518,11 +518,11 @@ namespace Welririx.CDR.Building
 				#region Get Amount and Refund Amount 
 
 				IBuildingApplication bldgApp = (IBuildingApplication)this.CompList.GetByID(m_Bldg);
-				IFeeTransaction m_cFeeTransaction = (IFeeTransaction)this.CompList.GetByID(m_FeeTransaction);
+				IFeeTransaction cFeeTransaction = (IFeeTransaction)this.CompList.GetByID(m_FeeTransaction);
 
-				if (m_cFeeTransaction != null && bldgApp != null)
+				if (cFeeTransaction != null && bldgApp != null)
 				{
-					if(m_cFeeTransaction.Amount > bldgApp.Application.TotalOverpayments || m_cFeeTransaction.Amount < 0.001m)
+					if(cFeeTransaction.Amount > bldgApp.Application.TotalOverpayments || cFeeTransaction.Amount < 0.001m)
 					{
 						SetValidationMessage("ebRefundAmt", "Invalid refund amount");
 						return result;
@@ -530,7 +530,7 @@ namespace Welririx.CDR.Building
 				}
 				#endregion
 
-				this.SaveStateValue(m_ActOverpayment, m_cFeeTransaction.Amount.ToString());
+				this.SaveStateValue(m_ActOverpayment, cFeeTransaction.Amount.ToString());
 
 				var configContext = ServerApplication.ConfigContext;
 				CDRConfig config = (CDRConfig)configContext.GetConfig("CDR");
@@ -629,19 +629,19 @@ namespace Welririx.CDR.Building
 			Result result = Result.Success;
 
 			IBuildingApplication bldgApp = (IBuildingApplication)this.CompList.GetByID(m_Bldg);
-			IFeeTransaction m_cFeeTransaction = (IFeeTransaction)this.CompList.GetByID(m_FeeTransaction);
-			IFee m_cFee = (IFee)this.CompList.GetByID(m_Fee);
+			IFeeTransaction cFeeTransaction = (IFeeTransaction)this.CompList.GetByID(m_FeeTransaction);
+			IFee cFee = (IFee)this.CompList.GetByID(m_Fee);
 
-			IApplicant m_cApplicants = (IApplicant)ServerApplication.NewComponent("Welririx.CDR.Building.Applicant", null, this.CurrentUser);
+			IApplicant cApplicant = (IApplicant)ServerApplication.NewComponent("Welririx.CDR.Building.Applicant", null, this.CurrentUser);
 			IRefundTransaction cRefundTransaction = (IRefundTransaction)ServerApplication.NewComponent("Welririx.CDR.RefundTransaction", null, this.CurrentUser);
 
-			m_cFeeTransaction.Application.ApplicationKey = bldgApp.Application.ApplicationKey;
+			cFeeTransaction.Application.ApplicationKey = bldgApp.Application.ApplicationKey;
 
 			supervisorApproval.BuildingApplication = bldgApp;
 
-			m_cApplicants.ApplicantKey = (int)this.GetStateValue(m_ApplicantKey);
+			cApplicant.ApplicantKey = (int)this.GetStateValue(m_ApplicantKey);
 
-			result =  bldgApp.RefundOverpayments(ref cRefundTransaction, m_cApplicants, m_cFeeTransaction, supervisorApproval); 
+			result =  bldgApp.RefundOverpayments(ref cRefundTransaction, cApplicant, cFeeTransaction, supervisorApproval); 
 
 			if (result.IsSuccess)
 			{
