@@ -597,9 +597,9 @@ namespace Welririx.CDR.Building
 									sEnteredPassword = (string)GetControlValue("ebPassword");
 									emp.UserName = cSupervisorApproval.Supervisor.UserName;
 									emp.Load();
-									bool compare = true;
-									result += emp.ComparePassword(sEnteredPassword, ref compare);
-									if(result.IsSuccess && !compare)
+									bool bPasswordMatch = true;
+									result += emp.ComparePassword(sEnteredPassword, ref bPasswordMatch);
+									if(result.IsSuccess && !bPasswordMatch)
 									{
 										SetValidationMessage("ebPassword", "Invalid Password");
 										bValidateOk = false;
