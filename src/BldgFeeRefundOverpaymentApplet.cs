@@ -55,8 +55,7 @@ namespace Welririx.CDR.Building
 		//*************************************************************************
 		protected override Result RetrieveStateSettings()
 		{
-			Result r = base.RetrieveStateSettings();
-			return r;
+			return base.RetrieveStateSettings();
 		}
 
 
