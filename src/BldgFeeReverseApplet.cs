@@ -30,9 +30,7 @@ namespace Welririx.CDR.Building
 		
 		protected override Result RetrieveStateSettings()
 		{
-			Result rRes = base.RetrieveStateSettings();
-			
-			return rRes;
+			return base.RetrieveStateSettings();
 		}
 		
 		protected override void SaveStateSettings(bool final)
