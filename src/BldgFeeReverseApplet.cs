@@ -286,16 +286,16 @@ namespace Welririx.CDR.Building
                 {
                     if (oGridData.SelectedRows.Count > 0)
                     {
-                        int nFeeKey = (int)oGridData.SelectedKey;
+                        int nPaymentKey = (int)oGridData.SelectedKey;
                         // Save key in the applet state
-                        this.SaveStateValue(m_PaymentKey, nFeeKey);
+                        this.SaveStateValue(m_PaymentKey, nPaymentKey);
 
                         if (CurrentUser.HasPurchasedServerLicense("CDR Billing"))
                         {
                             IPayment payment = (IPayment)CompList.GetByID(m_Payment);
                             if (payment != null)
                             {
-                                payment.PaymentKey = nFeeKey;
+                                payment.PaymentKey = nPaymentKey;
                                 rslt += payment.LoadByKey();
                             }
                         }
