@@ -156,14 +156,14 @@ namespace Welririx.CDR.Building
 
 		private string GetPreviousPage()
 		{
-			string sCurrUrl = "";
+			string sPrevUrl = "";
 			Stack stack = (Stack) GetStateValue(m_PageNav);
 			if (stack != null)
 			{
 				stack.Pop();
-				sCurrUrl = (string)stack.Peek();
+				sPrevUrl = (string)stack.Peek();
 			}
-			return sCurrUrl;
+			return sPrevUrl;
 		}
 
 		private string GetCurrentPage()
