@@ -325,8 +325,8 @@ namespace Welririx.CDR.Building
 			{
 				if(dsFeePaymentData.Tables.Count > 0)
 				{
-					DataTablePager dtUsrData = dsFeePaymentData.Tables[0];
-					grid.AddData(dtUsrData);
+					DataTablePager dtFeePayments = dsFeePaymentData.Tables[0];
+					grid.AddData(dtFeePayments);
 				}
 			}
 			else //we are calling LoadFeePaymentData from UI Only through GetData
@@ -334,8 +334,8 @@ namespace Welririx.CDR.Building
 				Welririx.UI.Web.Controls.GridState gsGridState = (Welririx.UI.Web.Controls.GridState)GetControlValue(controlID);
 				if (gsGridState != null && dsFeePaymentData.Tables.Count > 0)
 				{
-					DataTablePager dtUsrData = dsFeePaymentData.Tables[0];
-					gsGridState.AddData(dtUsrData);
+					DataTablePager dtFeePayments = dsFeePaymentData.Tables[0];
+					gsGridState.AddData(dtFeePayments);
 				}
 			}
 			return rslt;
