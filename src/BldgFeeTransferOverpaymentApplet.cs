@@ -25,7 +25,7 @@ namespace Welririx.CDR.Building
 		protected string SessionPopupSource
 		{
 			// it's used by popups: the popup's source applet (name) is saved in a session var: "PopupSource"
-			get { return ((Context)VContext).InstanceId + "_SOURCE";}
+			get { return VContext.InstanceId + "_SOURCE";}
 		}
 
 
@@ -171,7 +171,7 @@ namespace Welririx.CDR.Building
 			Result rslt = Result.Success;
 			object[] param = new object[1];
 			param[0] = true;
-			((Welririx.Core.Context)VContext).Session[SessionPopupSource] = ((Context)VContext).SourceID;
+			VContext.Session[SessionPopupSource] = VContext.SourceID;
 			rslt = CallChildApplet("Welririx.CDR.Building.BldgApplicationsPopupApplet", new EventDelegate(PopupClosed), param);
 			return rslt;
 		}
@@ -180,8 +180,8 @@ namespace Welririx.CDR.Building
 		{
 			if (info != null && info.Length > 0 && info[0] is Welririx.UI.Web.Controls.GridState)
 			{
-				string source = (string)((Context)VContext).Session[SessionPopupSource];
-				((Context)VContext).Session.Remove(SessionPopupSource);
+				string source = (string)VContext.Session[SessionPopupSource];
+				VContext.Session.Remove(SessionPopupSource);
 
 
 				Welririx.UI.Web.Controls.GridState gsGridState = info[0] as Welririx.UI.Web.Controls.GridState;
