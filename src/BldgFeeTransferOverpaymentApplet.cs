@@ -199,10 +199,10 @@ namespace Welririx.CDR.Building
 									if(bldgAppKey <= 1)
 										break;
 									
-									IBuildingApplication bldg = (IBuildingApplication)CompList.GetByID(m_BldgTo);
-									if (bldg == null)
+									IBuildingApplication bldgTo = (IBuildingApplication)CompList.GetByID(m_BldgTo);
+									if (bldgTo == null)
 											break;
-									bldg.BuildingApplicationKey = bldgAppKey;																																			
+									bldgTo.BuildingApplicationKey = bldgAppKey;																																			
 									break;
 								}
 							}
