@@ -188,12 +188,12 @@ namespace Welririx.CDR.Building
 
 			if (strGridID != null)
 			{
-				GridState gsFeeWaiveGrid = this.GetControlValue(strGridID) as GridState;
-				if (gsFeeWaiveGrid != null)
+				GridState gsFeeVoidGrid = this.GetControlValue(strGridID) as GridState;
+				if (gsFeeVoidGrid != null)
 				{
-					if (gsFeeWaiveGrid.SelectedRows.Count > 0)
+					if (gsFeeVoidGrid.SelectedRows.Count > 0)
 					{
-						foreach (GridState.GridRow row in gsFeeWaiveGrid.SelectedRows)
+						foreach (GridState.GridRow row in gsFeeVoidGrid.SelectedRows)
 						{
 							foreach (GridState.GridCell col in row.Cells)
 							{
