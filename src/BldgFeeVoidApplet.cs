@@ -263,17 +263,17 @@ namespace Welririx.CDR.Building
 		private Result LoadFeePayments()
 		{
 			Result result = Result.Success;
-			DataSetPager dtFeePaymentData;
+			DataSetPager dsFeePaymentData;
 
 			IBuildingApplication bldgApp = (IBuildingApplication)CompList.GetByID(m_Bldg);
 
 			if (bldgApp != null && bldgApp.Application.ApplicationKey > 1)
 			{
-				result = bldgApp.Application.GetAwaitingFeePayments(out dtFeePaymentData, CDRProductFamily.Building);
+				result = bldgApp.Application.GetAwaitingFeePayments(out dsFeePaymentData, CDRProductFamily.Building);
 
 				if( result.IsSuccess )
 				{
-					result = LoadFeePaymentData(dtFeePaymentData);
+					result = LoadFeePaymentData(dsFeePaymentData);
 				}
 			}
 
