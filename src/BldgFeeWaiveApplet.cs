@@ -469,17 +469,17 @@ namespace Welririx.CDR.Building
 		private Result LoadWaivableFees()
 		{
 			Result result = Result.Success;
-			DataSetPager dtWaivableFees;
+			DataSetPager dsWaivableFees;
 
 			IBuildingApplication bldgApp = (IBuildingApplication)CompList.GetByID(m_Bldg);
 
 			if (bldgApp != null && bldgApp.Application.ApplicationKey > 1)
 			{
-				result = bldgApp.Application.GetWaivableFees(out dtWaivableFees, CDRProductFamily.Building); 
+				result = bldgApp.Application.GetWaivableFees(out dsWaivableFees, CDRProductFamily.Building); 
 
 				if( result.IsSuccess )
 				{
-					result = LoadWaivableFeeData(dtWaivableFees);
+					result = LoadWaivableFeeData(dsWaivableFees);
 				}
 			}
 
