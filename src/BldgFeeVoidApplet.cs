@@ -77,7 +77,7 @@ namespace Welririx.CDR.Building
 		public override Result GetMainBusObjPageCollection(out BusObjPageCollection BusObjColl)
 		{
 			BusObjColl = new BusObjPageCollection();
-			BusObjColl.Add(new BusObjPageItem("BldgFeeVoidGrid.aspx", "Welririx.CDR.Building.BuildingApplication", "BuildingApplication"));
+			BusObjColl.Add(new BusObjPageItem("BldgFeeVoidGrid.aspx", "Welririx.CDR.Building.BuildingApplication", m_Bldg));
 			return Result.Success;
 		}
 
