@@ -108,7 +108,7 @@ namespace Welririx.CDR.Building
 		public override Result GetMainBusObjPageCollection(out BusObjPageCollection BusObjColl)
 		{
 			BusObjColl = new BusObjPageCollection();
-			BusObjColl.Add(new BusObjPageItem("BldgFeeWaiveGrid.aspx", "Welririx.CDR.Building.BuildingApplication", "BuildingApplication"));
+			BusObjColl.Add(new BusObjPageItem("BldgFeeWaiveGrid.aspx", "Welririx.CDR.Building.BuildingApplication", m_Bldg));
 			return Result.Success;
 		}
 
