@@ -404,9 +404,9 @@ namespace Welririx.CDR.Building
 										}
 										else if (col.Column.Bind.CompareTo("Fee.TotalAmount") == 0)
 										{
-											decimal feeFee = 0.0M;
-											feeFee = decimal.Parse(col.Value.ToString());
-											m_TotalSelectedFees += feeFee;
+											decimal feeAmount = 0.0M;
+											feeAmount = decimal.Parse(col.Value.ToString());
+											m_TotalSelectedFees += feeAmount;
 										}
 									}
 								}
