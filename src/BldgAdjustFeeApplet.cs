@@ -67,9 +67,7 @@ namespace Welririx.CDR.Building
 
         protected override Result RetrieveStateSettings()
         {
-            Result res = base.RetrieveStateSettings();
-
-            return res;
+            return base.RetrieveStateSettings();
         }
 
         protected override void SaveStateSettings(bool final)

@@ -47,8 +47,7 @@ namespace Welririx.CDR.Building
 		/// </summary>
 		protected override Result RetrieveStateSettings()
 		{
-			Result result = base.RetrieveStateSettings();
-			return result;
+			return base.RetrieveStateSettings();
 		}
 
 		/// <summary>
