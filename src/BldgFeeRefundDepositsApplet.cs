@@ -316,10 +316,10 @@ namespace Welririx.CDR.Building
             Result result = Result.Success;
             // Do some cleaning before processing
             // clear the refund transactions prior to run
-            ArrayList Ilist_RefundTransactions = new ArrayList();
+            ArrayList alRefundTransactions = new ArrayList();
 
             // If Deposit Account is Valid, approve and continue the processing
-            if (ValidatePageControls() && Ilist_RefundTransactions != null)
+            if (ValidatePageControls() && alRefundTransactions != null)
             {
                 bool bLoginValid = true;
                 result = GetSelectedApplicant();
@@ -386,12 +386,12 @@ namespace Welririx.CDR.Building
                                     supApprov.BuildingApplication = bldg;
                                     applicant.ApplicantKey = (int)GetStateValue(m_ApplicantKey);
 
-                                    result = bldg.RefundDeposits(SelectedDepositAccounts, ref Ilist_RefundTransactions, applicant, feetrans, supApprov);
+                                    result = bldg.RefundDeposits(SelectedDepositAccounts, ref alRefundTransactions, applicant, feetrans, supApprov);
                                     if (result.IsSuccess)
                                     {
                                         if (!CurrentUser.HasPurchasedServerLicense("CDR Billing"))
                                         {
-                                            RefundTransactions = (ArrayList)Ilist_RefundTransactions;
+                                            RefundTransactions = alRefundTransactions;
                                         }
 
                                         SetViewPage(base.PagePath + "/BldgFeeRefundDepositsReceipt.aspx");
