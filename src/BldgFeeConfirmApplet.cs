@@ -181,7 +181,7 @@ namespace Welririx.CDR.Building
 			if (null != pageCtl)
 			{	
 				pageCtl.Pop();
-				pagePath = (string)pageCtl.Peek();
+				pagePath = (string)pageCtl.Pop();
 			}
 
 			return pagePath;

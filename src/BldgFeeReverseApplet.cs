@@ -161,7 +161,7 @@ namespace Welririx.CDR.Building
 			if (stack != null)
 			{
 				stack.Pop();
-				sPrevUrl = (string)stack.Peek();
+				sPrevUrl = (string)stack.Pop();
 			}
 			return sPrevUrl;
 		}
