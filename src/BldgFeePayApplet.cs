@@ -1694,7 +1694,7 @@ namespace Welririx.CDR.Building
 								else if (aCell.Column.Bind.CompareTo(m_ApplicantKey)==0)
 								{
 									int nApplicantKey = int.Parse(aCell.Value.ToString());
-									if ((int)GetStateValue(m_ContactKey) != nApplicantKey)
+									if ((int)GetStateValue(m_ApplicantKey) != nApplicantKey)
 									{
 										if ((int)GetStateValue(m_ApplicantKey) > 1)
 											SaveStateValue(m_ApplicantKey_old, GetStateValue(m_ApplicantKey));
