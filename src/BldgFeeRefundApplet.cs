@@ -277,7 +277,7 @@ namespace Welririx.CDR.Building
 		{
 			Result res = Result.Success;
 			res = GetSelectedFee();	//Get the fee to refund
-			if (res.Code != Result.NoDataFound.Code)
+			if (res.IsSuccess && res.Code != Result.NoDataFound.Code)
 			{
 				//To see if this fee needs supervisor approval to refund
 				IFee fee = (IFee)CompList.GetByID(m_Fee);
@@ -506,11 +506,11 @@ namespace Welririx.CDR.Building
 			if (fee != null)
 			{
 				//Get the available amt for refund for this fee
-				GetAvailRefundBalance(out dmAvailRefundBal);
+				Result res = GetAvailRefundBalance(out dmAvailRefundBal);
 
-				//If the refund amt will take into the discount amt, throws out the prompt window 
-				//to ask for confirmation
-				if (dmAvailRefundBal < fee.TotalAmount)
+				//If the refund amt will take into the discount amt, or the available amt is unknown,
+				//throws out the prompt window to ask for confirmation
+				if (!res.IsSuccess || dmAvailRefundBal < fee.TotalAmount)
 				{									
 					AddCurrentPage("BldgFeeRefundConfirmMessage.aspx");					
 					this.OpenModalPopupWindow(this.PagePath + "/BldgFeeRefundConfirmMessage.aspx", 600, 245, "Refund Fee Confirm Message");
@@ -547,7 +547,7 @@ namespace Welririx.CDR.Building
 										{
 											fee.Clear();
 											fee.ApplicationFeeKey = iApFeeKey;
-											fee.LoadByKey();	//Load an existing fee											
+											res = fee.LoadByKey();	//Load an existing fee											
 										}
 									}
 									else
