@@ -296,7 +296,7 @@ namespace Welririx.CDR.Building
             Result res = Result.Success;
 
             res = GetSelectedFee();
-            if (res.Code != Result.NoDataFound.Code)
+            if (res.IsSuccess && res.Code != Result.NoDataFound.Code)
             {
                 IFee fee = (IFee)CompList.GetByID(m_Fee);
                 if(!CurrentUser.HasPurchasedServerLicense("CDR Billing"))
@@ -591,7 +591,7 @@ namespace Welririx.CDR.Building
                             ByLineItemSetupKey.Add(new IDOperativeByCommonID("Billing",
                                 "LineItemSetup.LineItemSetupKey", OrderByDirection.ASC));
 
-                            res += lineItemSetups.Load(ByAdjType);
+                            res += lineItemSetups.Load(ByAdjType, ByLineItemSetupKey);
                         }
                         else
                         {
@@ -698,7 +698,7 @@ namespace Welririx.CDR.Building
                                         {
                                             fee.Clear();
                                             fee.ApplicationFeeKey = iFeeKey;
-                                            fee.LoadByKey();
+                                            res = fee.LoadByKey();
                                             fee.TotalAmount = fee.TotalCharged;
                                         }
                                         IFee fee_old = (IFee)this.CompList.GetByID(m_OldFee);

@@ -82,7 +82,7 @@ namespace Welririx.Billing
 	{
 		int Count { get; }
 		ILineItemSetup this[int index] { get; }
-		Result Load(DBOperativeCollection operatives);
+		Result Load(DBOperativeCollection operatives, DBOperativeCollection orderBy);
 	}
 
 	public class LineItemSetupCollection : Component, ILineItemSetupCollection
@@ -92,7 +92,7 @@ namespace Welririx.Billing
 		public int Count { get { return m_Setups.Count; } }
 		public ILineItemSetup this[int index] { get { return m_Setups[index]; } }
 
-		public Result Load(DBOperativeCollection operatives)
+		public Result Load(DBOperativeCollection operatives, DBOperativeCollection orderBy)
 		{
 			return Result.Success;
 		}
