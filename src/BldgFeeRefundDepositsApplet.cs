@@ -642,6 +642,7 @@ namespace Welririx.CDR.Building
                                         m_iTotalChangeOffset + 90
                                         );
                                 groupBox.Controls.Add(hrLine);
+                                iTopOffset = m_iFirstRowTop + m_iRowSpacing * (iRowCount++ - 1);
                             }
                         }
                     }
@@ -663,8 +664,9 @@ namespace Welririx.CDR.Building
                         Int64 intDepTrans = Convert.ToInt64(depTransaction);
                         IDepositTransaction depTrans = ServerApplication.NewComponent("Welririx.Billing.DepositTransaction", null, CurrentUser.UserInfo) as IDepositTransaction;
                         depTrans.DepositTransactionNumber = intDepTrans;
-                        result += depTrans.Load();
-                        if (result.IsSuccess && !result.IsNoDataFound)
+                        Result loadResult = depTrans.Load();
+                        result += loadResult;
+                        if (loadResult.IsSuccess && !loadResult.IsNoDataFound)
                         {
                             // Create the transaction number.
                             Label labelCreateNum = CreateLabel(
@@ -722,6 +724,7 @@ namespace Welririx.CDR.Building
                                     m_iTotalChangeOffset + 90
                                     );
                             groupBox.Controls.Add(hrLine);
+                            iTopOffset = m_iFirstRowTop + m_iRowSpacing * (iRowCount++ - 1);
                         }
                     }
                 }
