@@ -296,12 +296,15 @@ namespace Welririx.CDR.Building
 							if (cRefundTransaction != null)
 							{
 								cRefundTransaction.RefundTransactionNumber = iSaveRefKey;
-								cRefundTransaction.LoadByKey();
+								result += cRefundTransaction.LoadByKey();
 
-								SetControlValue("lbRefundAmt", cRefundTransaction.RefundAmount.ToString());
+								if (result.IsSuccess)
+								{
+									SetControlValue("lbRefundAmt", cRefundTransaction.RefundAmount.ToString());
 
-								SetControlValue("lbTransNo", cRefundTransaction.RefundTransactionNumber.ToString());
-								SetControlValue("lbTransDateTime", cRefundTransaction.TransactionDateTime.ToString());
+									SetControlValue("lbTransNo", cRefundTransaction.RefundTransactionNumber.ToString());
+									SetControlValue("lbTransDateTime", cRefundTransaction.TransactionDateTime.ToString());
+								}
 
 
 								if (cRefundTransaction.Contact != null && cRefundTransaction.Contact.ContactKey > 1)
